@@ -1,0 +1,273 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using DefendersOfShrine;
+using PlayFab.ClientModels;
+using System;
+
+/// <summary>
+/// Fills the stars and badges leaderboards for the signed-in player. The lastIndex fields remember
+/// the highlighted row so the next refresh resets it to white; -1 means no row is highlighted.
+/// </summary>
+public class LeaderBoardManager : MonoBehaviour
+{
+    private static LeaderBoardManager m_instance;
+    public static LeaderBoardManager instance
+    {
+        get
+        {
+            return m_instance;
+        }
+    }
+    //این دو مقدار ایندکس قبلی هستند
+    private int lastIndex1 = -1;
+    private int lastIndex2 = -1;
+    // برای جدول نشان 
+    private int lastIndex11 = -1;
+    private int lastIndex22 = -1;
+    [Space, Header("**************** LiderBord ******************")]
+    public Transform[] recordsOfLeaderboard_Stars;
+    public GameObject secondParent_Stars;
+    public List<PlayerLeaderboardEntry> leaderboardEntry_Stars;
+    public List<PlayerLeaderboardEntry> aroundLeaderboardEntry_Stars;
+    public Transform[] recordsOfLeaderboard_Neshan;
+    public GameObject secondParent_Neshan;
+    public List<PlayerLeaderboardEntry> leaderboardEntry_Neshan;
+    public List<PlayerLeaderboardEntry> aroundLeaderboardEntry_Neshan;
+    public int waitingLeaderboard = 0;
+    public Color32 selectedColorTile;
+    public GameObject neshanRecords;
+    public GameObject starRecords;
+    public GameObject neshanButton;
+    public GameObject starButton;
+    public Text titleText;
+    private void Awake()
+    {
+        m_instance = this;
+    }
+    /// <summary>
+    /// With no saved username the player is sent to registration. Otherwise the connection is
+    /// checked before logging in.
+    /// </summary>
+    public void LeaderboardButtonClicked()
+    {
+        RegistrationData data = SaveAndLoad.instance.registrationData;
+        SoundManager.instance.ButtonClick();
+        if (string.IsNullOrEmpty(data.username))
+        {
+            StartSceneUIManager.instance.RegistrationPanel_Come();
+        }
+        else
+        {
+            StartCoroutine(NetworkManager.instance.CheckConncetion(LoginToTheServer, NetworkManager.instance.NoConnection));
+        }
+    }
+    private void LoginToTheServer()
+    {
+        PlayFabManager.instance.LoginUserName(SaveAndLoad.instance.registrationData.username, SaveAndLoad.instance.registrationData.password);
+        StartSceneUIManager.instance.LoadingDisplay(1);
+    }
+    /// <summary>
+    /// Saves the credentials, then pushes the local score and coin counts as two statistics. The
+    /// casts to int drop any fraction.
+    /// </summary>
+    public void RegistrationDone_Save(string nickname, string email, string password)
+    {
+        SaveAndLoad.instance.SaveTheRegistrationData(nickname, email, password);
+       
+        List<StatisticUpdate> stas = new List<StatisticUpdate>();
+        stas.Add(new StatisticUpdate()
+        {
+            StatisticName = "FreedomFighters-Manually",
+            Value = (int)SaveAndLoad.instance.scoreCount
+        });
+        stas.Add(new StatisticUpdate()
+        {
+            StatisticName = "DS-score",
+            Value = (int)SaveAndLoad.instance.coinsCount
+        });
+        PlayFabManager.instance.UpdateUserStatistics(stas);
+    }
+    /// <summary>
+    /// waitingLeaderboard counts finished data requests. The stars board proceeds at 2 and the
+    /// badges board at 3.
+    /// </summary>
+    public void SetLeaderBoard()
+    {
+        bool waiting = true;
+        while (waiting)
+        {
+            if (waitingLeaderboard >= 2) //این یعنی دریافت اطلاعات با موفقیت انجام شده
+            {
+                waiting = false;
+            }
+        }
+        List<PlayerLeaderboardEntry> temp = aroundLeaderboardEntry_Stars;
+        //اول به همه رکوردها رنگ سفید را می دهیم
+        secondParent_Stars.SetActive(false);
+        starButton.SetActive(false);
+        neshanButton.SetActive(true);
+        starRecords.SetActive(true);
+        neshanRecords.SetActive(false);
+        titleText.text = "ﺕﺍﺯﺎﯿﺘﻣﺍ ﻝﻭﺪﺟ";
+        if (lastIndex1 != -1)
+        {
+            recordsOfLeaderboard_Stars[lastIndex1].GetComponent<Image>().color = Color.white;
+        }
+        if (lastIndex2 != -1)
+        {
+            secondParent_Stars.transform.GetChild(lastIndex2).GetComponent<Image>().color = Color.white;
+        }
+        // The player is matched by display name, ignoring case. positionOfYourRanck is the index
+        // in the around-player list, while Position is the zero-based global rank.
+        int positionOfYourRanck = temp.FindIndex(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower()));
+        int finalPosition = temp.Find(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower())).Position;
+        // Ranks 0-9 are in the top ten, so the player's own row is highlighted there. Otherwise
+        // the top ten is shown along with the five-row around-player panel.
+        if (finalPosition < 10)
+        {
+            for (int ggg = 0; ggg < leaderboardEntry_Stars.Count; ggg++)
+            {
+                if (finalPosition == ggg)
+                {
+                    lastIndex1 = ggg;
+                    recordsOfLeaderboard_Stars[ggg].GetComponent<Image>().color = selectedColorTile;
+                    recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].DisplayName;
+                    recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].StatValue.ToString();
+                    // Position is zero-based, so 1 is added for display. Example: Position 3 is
+                    // shown as rank 4.
+                    recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[ggg].Position + 1).ToString();
+                    continue;
+                }
+                else
+                {
+                    if (leaderboardEntry_Stars.Count > ggg)
+                    {
+                        recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].DisplayName;
+                        recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].StatValue.ToString();
+                        recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[ggg].Position + 1).ToString();
+                    }
+                    else
+                    {
+                        recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = "***";
+                        recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = "****";
+                        recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = "**";
+                    }
+                }
+            }
+        }
+        else
+        {
+            secondParent_Stars.SetActive(true);
+            // This branch expects at least 10 top entries and 10 record rows, and at least 5
+            // around-player entries.
+            for (int ggg = 0; ggg < 10; ggg++)
+            {
+                recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].DisplayName;
+                recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].StatValue.ToString();
+                recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[ggg].Position + 1).ToString();
+            }
+            for (int www = 0; www < 5; www++)
+            {
+                Transform trt = secondParent_Stars.transform.GetChild(www);
+                trt.GetChild(1).GetComponent<Text>().text = temp[www].DisplayName;
+                trt.GetChild(2).GetChild(1).GetComponent<Text>().text = temp[www].StatValue.ToString();
+                trt.GetChild(3).GetComponent<Text>().text = (temp[www].Position + 1).ToString();
+                // Highlights the panel row holding the player and remembers it so it can be
+                // cleared later.
+                if (www == positionOfYourRanck)
+                {
+                    lastIndex2 = www;
+                    trt.GetComponent<Image>().color = selectedColorTile;
+                }
+            }
+        }
+        StartSceneUIManager.instance.LoadingDisplay(0);
+    }
+    /// <summary>
+    /// Same layout as SetLeaderBoard, for the badges board.
+    /// </summary>
+    public void SetLeaderBoardNeshan()
+    {
+        StartSceneUIManager.instance.LoadingDisplay(1);
+        bool waiting = true;
+        while (waiting)
+        {
+            if (waitingLeaderboard >= 3) //این یعنی دریافت اطلاعات با موفقیت انجام شده
+            {
+                waiting = false;
+            }
+        }
+        List<PlayerLeaderboardEntry> temp = aroundLeaderboardEntry_Neshan;
+        //اول به همه رکوردها رنگ سفید را می دهیم
+        secondParent_Neshan.SetActive(false);
+        starButton.SetActive(true);
+        neshanButton.SetActive(false);
+        starRecords.SetActive(false);
+        neshanRecords.SetActive(true);
+        titleText.text = "ﺎﻫ ﻥﺎﺸﻧ ﻝﻭﺪﺟ";
+        if (lastIndex11 != -1)
+        {
+            recordsOfLeaderboard_Neshan[lastIndex11].GetComponent<Image>().color = Color.white;
+        }
+        if (lastIndex22 != -1)
+        {
+            secondParent_Neshan.transform.GetChild(lastIndex22).GetComponent<Image>().color = Color.white;
+        }
+        int positionOfYourRanck = temp.FindIndex(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower()));
+        int finalPosition = temp.Find(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower())).Position;
+        if (finalPosition < 10)
+        {
+            for (int ggg = 0; ggg < leaderboardEntry_Neshan.Count; ggg++)
+            {
+                if (finalPosition == ggg)
+                {
+                    lastIndex11 = ggg;
+                    recordsOfLeaderboard_Neshan[ggg].GetComponent<Image>().color = selectedColorTile;
+                    recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].DisplayName;
+                    recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].StatValue.ToString();
+                    recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[ggg].Position + 1).ToString();
+                    continue;
+                }
+                else
+                {
+                    if (leaderboardEntry_Neshan.Count > ggg)
+                    {
+                        recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].DisplayName;
+                        recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].StatValue.ToString();
+                        recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[ggg].Position + 1).ToString();
+                    }
+                    else
+                    {
+                        recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = "***";
+                        recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = "****";
+                        recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = "**";
+                    }
+                }
+            }
+        }
+        else
+        {
+            secondParent_Neshan.SetActive(true);
+            for (int ggg = 0; ggg < 10; ggg++)
+            {
+                recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].DisplayName;
+                recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].StatValue.ToString();
+                recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[ggg].Position + 1).ToString();
+            }
+            for (int www = 0; www < 5; www++)
+            {
+                Transform trt = secondParent_Neshan.transform.GetChild(www);
+                trt.GetChild(1).GetComponent<Text>().text = temp[www].DisplayName;
+                trt.GetChild(2).GetChild(1).GetComponent<Text>().text = temp[www].StatValue.ToString();
+                trt.GetChild(3).GetComponent<Text>().text = (temp[www].Position + 1).ToString();
+                if (www == positionOfYourRanck)
+                {
+                    lastIndex22 = www;
+                    trt.GetComponent<Image>().color = selectedColorTile;
+                }
+            }
+        }
+        StartSceneUIManager.instance.LoadingDisplay(0);
+    }
+}
