@@ -63,7 +63,7 @@ public class CoinUI : MonoBehaviour
 		courageTextCount.DOText(xpCounter.ToString(), .5f);
 
 		//in photon game we send this data in another script therefore we need to send to there
-		if (gameType == DefendersOfShrine.GameType.PHOTON)
+		if (gameType == DefendersOfShrine.GameType.Network)
 		{
 			MissionEnd.instance.DisplayXPCountForNetwork(xpCounter);
 
@@ -80,7 +80,7 @@ public class CoinUI : MonoBehaviour
 	{
 
 
-		if (gameType == DefendersOfShrine.GameType.PHOTON)
+		if (gameType == DefendersOfShrine.GameType.Network)
 		{
 			InstantiateNetworkCoins(number, position);
 			return;
@@ -110,7 +110,7 @@ public class CoinUI : MonoBehaviour
 	private void GetObjects()
 	{
 		courageTextCount = GameObject.Find("courage-count").GetComponent<Text>();
-		if (gameType == DefendersOfShrine.GameType.PHOTON)
+		if (gameType == DefendersOfShrine.GameType.Network)
 		{
 			var parent = GameObject.Find("network-courage-parent").transform.GetChild(0);
 			parent.gameObject.SetActive(true);

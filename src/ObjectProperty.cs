@@ -44,7 +44,7 @@ public class ObjectProperty : MonoBehaviour
     {
         if (!GameController.gameIsFinished && GameController.gamePause == false)
         {
-            if (GameController.instance.gameType == MP_SP.SINGLE_PLAYER)
+            if (GameController.instance.gameType == GameType.General)
             {
                 healthBar -= count;
                 // Destruction needs health strictly below zero. With 100 health, a hit of 100
@@ -115,7 +115,7 @@ public class ObjectProperty : MonoBehaviour
     private void PlayParticle()
     {
         ParticleManager.instance.PlayParticle_2(transform.position);
-        if (GameController.instance.gameType == MP_SP.SINGLE_PLAYER)
+        if (GameController.instance.gameType == GameType.General)
         {
             if (objectType == ObjectType.BOSSLAIR)
             {

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using DefendersOfShrine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using UnityEngine.SocialPlatforms;
 
 public class SaveAndLoad : MonoBehaviour
 {

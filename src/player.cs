@@ -5,7 +5,6 @@ using UnityEngine;
 using DefendersOfShrine;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using UnityEngine.U2D;
 
 public class Player : MonoBehaviour
 {
@@ -314,7 +313,7 @@ public class Player : MonoBehaviour
 	{
 		StartCoroutine("Shoot");
 		PlayParticle();
-		if (gunType == GunType.Colt)
+		if (gunType == GunType.Pistole)
 		{
 			SoundManager.instance.RandomizeSfx(coltSound);
 		}
@@ -458,7 +457,7 @@ public class Player : MonoBehaviour
 			RifleStyle();
 			RifleEquip();
 		}
-		else if (gunType == GunType.Uzi || gunType == GunType.Colt)
+		else if (gunType == GunType.Uzi || gunType == GunType.Pistole)
 		{
 			PistolStyle();
 			PistolEquip();
