@@ -280,6 +280,7 @@ namespace UnityEngine
         /// <summary>Clears every object, scene, time and input state, as if the program started anew.</summary>
         public static void Reset()
         {
+            foreach (var go in live.Where(g => g.transform.parent == null).ToList()) Guard(() => DestroyNow(go));
             foreach (var go in live) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             live.Clear(); building.Clear(); toDestroy.Clear(); coroutines.Clear(); invokes.Clear(); asyncOps.Clear(); loadingOps.Clear();
             scenes.Clear(); prefabs.Clear(); Log.Clear(); Errors.Clear();

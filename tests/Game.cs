@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Example;
+using UnityEngine;
+
+/// <summary>Runs the game as the start program does, with a fresh save folder per test.</summary>
+public static class Game
+{
+    public static string DataDir;
+
+    /// <summary>A first run: fresh saves, every engine and game static cleared, scenes registered.</summary>
+    public static void Fresh(int seed = 1)
+    {
+        DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", DataDir);
+        Environment.SetEnvironmentVariable("WWW_HOST", "127.0.0.1:9");
+        Boot(seed);
+    }
+
+    /// <summary>Quits and starts the program again on the same saves.</summary>
+    public static void Restart(int seed = 1)
+    {
+        UnityEngine.Application.Quit();
+        Boot(seed);
+    }
+
+    static void Boot(int seed)
+    {
+        Host.Echo = false;
+        Host.Reset();
+        ResetStatics();
+        UnityEngine.Random.InitState(seed);
+        Scenes.RegisterAll();
+    }
+
+    /// <summary>The game's own statics outlive a scene (as in Unity); a new process starts them anew.</summary>
+    static void ResetStatics()
+    {
+        foreach (var t in typeof(GameController).Assembly.GetTypes())
+        {
+            if (t.IsGenericTypeDefinition) continue;
+            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            t.TypeInitializer?.Invoke(null, null);
+        }
+    }
+
+    /// <summary>From the intro to the menu (first run: answers the child-mode question with No).</summary>
+    public static void ToMenu(int scene = 0)
+    {
+        Host.Start(scene);
+        Host.RunSeconds(9);
+        var child = Find("Menu/ChildModePanel");
+        if (child != null && child.activeSelf) Do("click Menu/ChildModePanel/No");
+    }
+
+    /// <summary>From the menu into the mission of the highest unlocked level.</summary>
+    public static void ToMission()
+    {
+        Do("click Menu/StartPanel/Play");
+        Do("click Menu/MapPanel/Deploy");
+        Do("click Menu/ReadyPanel/Go");
+        Host.RunSeconds(4);
+    }
+
+    public static void Do(string command) => Program.Run(command);
+    public static GameObject Find(string path) => Program.Find(path);
+    public static T Get<T>(string path) => Find(path).GetComponent<T>();
+    public static string Text(string path) => Get<UnityEngine.UI.Text>(path).text;
+    public static bool Active(string path) => Find(path)?.activeInHierarchy ?? false;
+    public static bool Logged(string part) => Host.Log.Any(l => l.Contains(part));
+    public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+    public static SaveAndLoad Save => SaveAndLoad.instance;
+}
