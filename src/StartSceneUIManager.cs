@@ -330,7 +330,8 @@ public class StartSceneUIManager : MonoBehaviour
     /// <summary>
     /// Unlocks chapter windows from the saved gameLevel, with three stages per chapter. Example:
     /// gameLevel 7 gives chapter 2 and stage 1, so windows 0 and 1 lose their lock overlay (child
-    /// 1) and get all three stage toggles enabled. At 42 or more levels the chapter is fixed at 14
+    /// 1) and get all three stage toggles enabled, and window 2 loses it with its first toggle
+    /// enabled. At 42 or more levels the chapter is fixed at 14
     /// with stage 0, and a completion warning is shown.
     /// </summary>
     public void LockMap()
@@ -351,12 +352,11 @@ public class StartSceneUIManager : MonoBehaviour
         }
         for (int i = 0; i <= chapter; i++)
         {
-            // The last pass works on window i - 1, clamped to 0, rather than on window i. Stage
-            // toggles beyond what InterctableButton already enabled are only added to that earlier
-            // window.
+            // The last pass opens the first stage toggles of window i. With stage 0 that window has
+            // nothing open yet, so the pass works on window i - 1, clamped to 0, instead.
             if (i == chapter)
             {
-                int j = i - 1;
+                int j = stage == 0 ? i - 1 : i;
                 if (j < 0)
                     j = 0;
                 mapWindows[j].GetChild(1).gameObject.SetActive(false);
