@@ -35,16 +35,23 @@ public static class Game
         Scenes.RegisterAll();
     }
 
-    /// <summary>The game's own statics outlive a scene (as in Unity); a new process starts them anew.</summary>
+    static System.Collections.Generic.List<(FieldInfo field, object value)> pristine;
+
+    /// <summary>The game's own statics outlive a scene (as in Unity); a new process starts them
+    /// anew, so they are put back to the values they had before the first test touched them.</summary>
     static void ResetStatics()
     {
-        foreach (var t in typeof(GameController).Assembly.GetTypes())
+        if (pristine == null)
         {
-            if (t.IsGenericTypeDefinition) continue;
-            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            t.TypeInitializer?.Invoke(null, null);
+            pristine = new System.Collections.Generic.List<(FieldInfo, object)>();
+            foreach (var t in typeof(GameController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            {
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (!f.IsLiteral && !f.IsInitOnly) pristine.Add((f, f.GetValue(null)));
+            }
         }
+        foreach (var (f, v) in pristine) f.SetValue(null, v);
     }
 
     /// <summary>From the intro to the menu (first run: answers the child-mode question with No).</summary>
@@ -73,4 +80,44 @@ public static class Game
     public static bool Logged(string part) => Host.Log.Any(l => l.Contains(part));
     public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
     public static SaveAndLoad Save => SaveAndLoad.instance;
+}
+
+/// <summary>Mission helpers: reach a level's mission through the menu, quiet the spawner, place enemies.</summary>
+public static class Mission
+{
+    public static void Enter(int level)
+    {
+        Game.Fresh();
+        Game.ToMenu();
+        if (Game.Save.gameLevel < level) Game.Save.gameLevel = level;
+        Game.Do("click Menu/StartPanel/Play");
+        Game.Do("call StartSceneUIManager.ChapterOrStage " + (level + 1));
+        Game.Do("click Menu/MapPanel/Deploy");
+        Game.Do("click Menu/ReadyPanel/Go");
+        Host.RunSeconds(4);
+    }
+
+    /// <summary>No more waves; the enemies already out are removed.</summary>
+    public static void Quiet()
+    {
+        EnemySpawn.instance.normalEnemyCount = 0;
+        foreach (var e in System.Linq.Enumerable.ToList(System.Linq.Enumerable.SelectMany(Host.Objects, g => g.GetComponents<EnemyHealth>()))) UnityEngine.Object.Destroy(e.gameObject);
+        Host.RunFrames(1);
+    }
+
+    public static GameObject Enemy(string prefab, float x, float y)
+    {
+        var e = UnityEngine.Object.Instantiate(Host.Prefab(prefab), new Vector3(x, y, 0), Quaternion.identity);
+        e.GetComponent<EnemyHealth>().fullHealth = EnemySpawn.instance.enemyHealth;
+        return e;
+    }
+
+    public static Player Player => GameController.playerClass;
+    public static void Shoot(float seconds)
+    {
+        Game.Do("press HUD/Shoot");
+        Host.RunSeconds(seconds);
+        Game.Do("release HUD/Shoot");
+    }
+    public static float Health(GameObject c) => c.transform.GetChild(0).GetChild(0).localScale.x;
 }
