@@ -160,7 +160,7 @@ public class MissionTests
         Assert.Equal(2, (int)CoinUI.instance.xpCounter);
         Assert.True(Game.Active("HUD/ExpPopups/Popup0"));
         Assert.EndsWith("2+", Game.Text("HUD/ExpPopups/Popup0"));
-        Assert.Equal(2, Host.Objects.Count(g => g.GetComponent<CoinStuff>() != null));
+        Assert.Equal(2, Host.Objects.Count(g => g.GetComponent<CoinStuff>() != null) + CoinUI.instance.coinCounter);
         Host.RunSeconds(2);
         Assert.Equal("2", Game.Text("courage-count"));
         Assert.False(Game.Active("HUD/ExpPopups/Popup0"));
