@@ -186,4 +186,103 @@ public class MissionTests
         Host.RunSeconds(30);
         Assert.Equal(2f, CoinUI.distGravity);
     }
+
+    [Fact]
+    public void BreakableObjectsBreakAndDropPickupsThatWork()
+    {
+        Mission.Enter(1);
+        Mission.Quiet();
+        var crate = Game.Get<ObjectProperty>("Crate");
+        var player = Mission.Player;
+        player.GetComponent<PlayerHealth>().DecreaseHealthAmount(60);
+        player.currentCapacity = 2;
+        crate.SapwnItem(0.91f);
+        crate.SapwnItem(0.82f);
+        crate.SapwnItem(0.96f);
+        crate.SapwnItem(0.76f);
+        crate.SapwnItem(0.05f);
+        Assert.Equal(4, Host.Objects.Count(g => g.GetComponent<ItemUse>() != null));
+        GameController.player.position = crate.transform.position;
+        Host.RunSeconds(0.2f);
+        Assert.Equal(0, Host.Objects.Count(g => g.GetComponent<ItemUse>() != null));
+        Assert.Equal("90", Game.Text("HUD/HealthText"));
+        Assert.Equal(16, player.currentCapacity);
+        Assert.True(GameController.invulnerable);
+        Assert.Equal(12f, CoinUI.distGravity);
+
+        GameController.player.position = Vector3.zero;
+        crate.DecreaseHealth(60);
+        Assert.Equal(0.0f, Mission.Health(crate.gameObject), 2);
+        crate.DecreaseHealth(1);
+        Host.RunFrames(1);
+        Assert.True(crate == null);
+    }
+
+    [Fact]
+    public void ItemBarUsesItemsBuysThemWhenOutAndTimesThem()
+    {
+        Mission.Enter(1);
+        Mission.Quiet();
+        var player = Mission.Player;
+        player.currentCapacity = 5;
+        Game.Do("click HUD/Items/Item0");
+        Assert.Equal("19", Game.Text("HUD/Magazine"));
+        Assert.Equal("2", Game.Text("HUD/Items/Item0/Count"));
+        Assert.Equal(2, Game.Save.availableInventory.myItem[0]);
+        Game.Do("click HUD/Items/Item0");
+        Game.Do("click HUD/Items/Item0");
+        Assert.True(Game.Active("HUD/Items/Item0/Buy"));
+        Assert.Contains("15", Game.Text("HUD/Items/Item0/Count"));
+
+        Game.Do("click HUD/Items/Item0");
+        Assert.Equal(60, (int)Game.Save.coinsCount);
+        Game.Save.CheckingTheDecreaseCoins(55);
+        CoinUI.instance.coinCounter = 20;
+        Game.Do("click HUD/Items/Item0/Buy");
+        Assert.Equal(0, (int)Game.Save.coinsCount);
+        Assert.Equal(10, (int)CoinUI.instance.coinCounter);
+        CoinUI.instance.coinCounter = 0;
+        Game.Do("click HUD/Items/Item0");
+        Host.RunFrames(3);
+        Assert.True(Game.Logged("Purchase coins_800 : UserCancelled"));
+        Assert.Equal(0, (int)Game.Save.coinsCount);
+
+        UIManager.instance.StartCoroutine(UIManager.instance.ArmorUse());
+        Assert.True(GameController.invulnerable);
+        Assert.Equal("item4", ItemTime.itemTime.item1.sprite.name);
+        Host.RunSeconds(10);
+        Assert.InRange(ItemTime.itemTime.itemTime1.fillAmount, 0.2f, 0.8f);
+        int health = int.Parse(Game.Text("HUD/HealthText"));
+        player.DecreaseHealthAmount(10);
+        Assert.Equal(health.ToString(), Game.Text("HUD/HealthText"));
+        Host.RunSeconds(16);
+        Assert.False(GameController.invulnerable);
+        Assert.Equal("uiMask", ItemTime.itemTime.item1.sprite.name);
+    }
+
+    [Fact]
+    public void TheGrenadeHurtsEnemiesAround()
+    {
+        Game.Fresh();
+        Game.ToMenu();
+        Game.Do("click Menu/StartPanel/Shop");
+        Game.Do("click Menu/ShopPanel/ItemsTab");
+        Game.Do("click Menu/ShopPanel/Items/Content/List/Item5/Buy");
+        Game.Do("click Menu/ShopPanel/Back");
+        Game.Do("click Menu/MapPanel/Deploy");
+        Game.Do("click Menu/ReadyPanel/Items/Slot2");
+        Game.Do("click Menu/InventoryPanel/Items/Content/List/Item5/Card");
+        Game.Do("click Menu/InventoryPanel/Back");
+        Game.Do("click Menu/ReadyPanel/Go");
+        Host.RunSeconds(4);
+        Mission.Quiet();
+        var near = Mission.Enemy("EnemyDagger", 3, 0);
+        var far = Mission.Enemy("EnemyDagger", 9, 0);
+        Host.RunFrames(1);
+        Game.Do("click HUD/Items/Item2");
+        Host.RunFrames(1);
+        Assert.True(near == null);
+        Assert.Equal(1f, Mission.Health(far));
+        Assert.Equal(0, Game.Save.availableInventory.myItem[5]);
+    }
 }

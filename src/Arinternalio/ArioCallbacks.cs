@@ -109,11 +109,12 @@ namespace Arinternalio
 
         /// <summary>
         /// Must run on the main thread because it creates a GameObject. Init calls it once, after
-        /// successful setup.
+        /// successful setup, so the handler is kept across scene loads.
         /// </summary>
         public static ArioCallbacks Create()
         {
             GameObject go = new GameObject("Ario Callback Handler");
+            DontDestroyOnLoad(go);
             return go.AddComponent<ArioCallbacks>();
         }
     }
