@@ -95,6 +95,14 @@ public static class Mission
         Game.Do("click Menu/MapPanel/Deploy");
         Game.Do("click Menu/ReadyPanel/Go");
         Host.RunSeconds(4);
+        SkipOffer();
+    }
+
+    /// <summary>A mission may offer items for a video 5 s in (24%); the tests that don't look at it turn it down.</summary>
+    public static void SkipOffer()
+    {
+        Host.RunSeconds(5);
+        if (Game.Active("HUD/OfferPanel")) Game.Do("click HUD/OfferPanel/Skip");
     }
 
     /// <summary>No more waves; the enemies already out are removed.</summary>
