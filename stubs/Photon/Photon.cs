@@ -185,8 +185,12 @@ public static class PhotonNetwork
         var prefab = Host.Prefab(prefabName);
         if (prefab == null) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)"); return null; }
         if (!connected) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: Disconnected"); return null; }
-        var go = UnityEngine.Object.Instantiate(prefab, position, rotation);
-        foreach (var v in go.GetComponentsInChildrenAll<PhotonView>()) { v.ownerId = player.ID; v.viewID = player.ID * 1000 + ++lastViewId; }
+        // As PUN does, the views of the blueprint get their owner and id before the copy, so they hold in Awake.
+        var views = prefab.GetComponentsInChildrenAll<PhotonView>().ToList();
+        foreach (var v in views) { v.ownerId = player.ID; v.viewID = player.ID * 1000 + ++lastViewId; }
+        GameObject go;
+        try { go = UnityEngine.Object.Instantiate(prefab, position, rotation); }
+        finally { foreach (var v in views) { v.ownerId = 0; v.viewID = 0; } }
         var info = new PhotonMessageInfo { sender = player, photonView = go.GetComponent<PhotonView>(), timestamp = Time.time };
         go.SendMessage("OnPhotonInstantiate", info);
         return go;
@@ -224,6 +228,11 @@ public static class PhotonNetwork
                 if (who.IsMasterClient) player.IsMasterClient = true;
                 Callback("OnPhotonPlayerDisconnected", who);
             });
+        }
+        /// <summary>The room's master (the other player) loads a scene; with automaticallySyncScene this client follows.</summary>
+        public static void MasterLoadsScene(int buildIndex)
+        {
+            Later(() => { if (inRoom && !player.IsMasterClient && automaticallySyncScene) UnityEngine.SceneManagement.SceneManager.LoadScene(buildIndex); });
         }
         /// <summary>Another player's open room exists, so the next JoinRandomRoom joins it and that player is master.</summary>
         public static void OpenRoomElsewhere() { remoteRoomOpen = true; }

@@ -113,33 +113,31 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP GET. The URL's host (and port) is replaced by the setting WWW_HOST
-    /// (environment variable, default 127.0.0.1), so no request leaves this machine.</summary>
+    /// (environment variable, default 127.0.0.1), so no request leaves this machine. The request is
+    /// made when the object is created, so game time (which the host may run faster than real
+    /// time) never overtakes it.</summary>
     public class WWW : CustomYieldInstruction
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
         public static string HostSetting => Environment.GetEnvironmentVariable("WWW_HOST") is string h && h.Length > 0 ? h : "127.0.0.1";
-        volatile bool done;
         public string url { get; }
         public string error { get; private set; }
         public string text { get; private set; } = "";
-        public bool isDone => done;
-        public override bool keepWaiting => !done;
+        public bool isDone => true;
+        public override bool keepWaiting => false;
 
         public WWW(string url)
         {
             this.url = url;
             var u = new Uri(url);
             var target = new UriBuilder(u) { Host = HostSetting.Split(':')[0], Port = HostSetting.Contains(":") ? int.Parse(HostSetting.Split(':')[1]) : u.Port }.Uri;
-            client.GetAsync(target).ContinueWith(t =>
+            try
             {
-                if (t.IsFaulted || t.IsCanceled) error = t.Exception?.GetBaseException().Message ?? "timeout";
-                else
-                {
-                    if (!t.Result.IsSuccessStatusCode) error = ((int)t.Result.StatusCode) + " " + t.Result.ReasonPhrase;
-                    text = t.Result.Content.ReadAsStringAsync().Result;
-                }
-                done = true;
-            });
+                var response = client.GetAsync(target).GetAwaiter().GetResult();
+                if (!response.IsSuccessStatusCode) error = ((int)response.StatusCode) + " " + response.ReasonPhrase;
+                text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+            }
+            catch (Exception ex) { error = ex.GetBaseException().Message; }
         }
     }
 

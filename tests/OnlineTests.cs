@@ -1,0 +1,160 @@
+using System.Linq;
+using DefendersOfShrine;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class OnlineTests
+{
+    static ScrChargeManager Charge => ScrChargeManager.Instance;
+
+    static void ToReady()
+    {
+        Game.Do("click Menu/StartPanel/Play");
+        Game.Do("click Menu/MapPanel/Deploy");
+    }
+
+    [Fact]
+    public void TheRequestNeedsLevelSixOrTwoHundredCoinsThenSpendsAChargeAndFindsAPartner()
+    {
+        Game.Fresh();
+        Game.Do("standin online");
+        Game.ToMenu();
+        ToReady();
+        Game.Do("click Menu/ReadyPanel/Online");
+        Assert.True(Game.Active("Menu/WarningXP"));
+        Assert.True(Game.Active("Menu/OnlinePanel"));
+        Game.Do("click Menu/OnlinePanel/Accept");
+        Assert.Equal(0, (int)Game.Save.onlineRequested);
+        Assert.True(Game.Active("Menu/ShopPanel/Warning") || Game.Find("Menu/ShopPanel/Warning").activeSelf);
+        Game.Save.IncreaseCoins(200);
+        Game.Do("click Menu/ReadyPanel/Online");
+        Game.Do("click Menu/OnlinePanel/Accept");
+        Assert.Equal(1, (int)Game.Save.onlineRequested);
+        Assert.Equal(75, (int)Game.Save.coinsCount);
+
+        Game.Do("click Menu/ReadyPanel/Online");
+        Assert.Equal(2, Charge.Charge);
+        Host.RunSeconds(1);
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.Equal(GameType.Network, GameController.instance.gameType);
+        Assert.Equal(System.Collections.Fa.faConvert("حذف درخواست"), Game.Text("Menu/ReadyPanel/Online/Label"));
+
+        Game.Do("standin partner");
+        Host.RunSeconds(5);
+        Assert.Equal("Level1", Game.Scene);
+        Assert.True(Mission.Player.GetComponent<PhotonView>().isMine);
+        Assert.Same(GameController.player, GameController.networkPlayer);
+        Assert.True(Game.Active("HUD/Direction"));
+        Assert.Equal(2, Charge.Charge);
+    }
+
+    [Fact]
+    public void TheJoiningPlayersSideLoadsTheMissionTheMasterLoads()
+    {
+        Game.Fresh();
+        Game.Do("standin online");
+        Game.ToMenu();
+        Game.Save.SetRequestOnlineUnLimited();
+        ToReady();
+        Game.Do("standin openroom");
+        Game.Do("click Menu/ReadyPanel/Online");
+        Host.RunSeconds(1);
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.False(PhotonNetwork.isMasterClient);
+        Assert.Equal(GameType.Network, GameController.instance.gameType);
+        Game.Do("click Menu/ReadyPanel/Go");
+        Assert.True(Game.Active("Menu/InfoPanel"));
+        Assert.Equal("Start", Game.Scene);
+        Game.Do("standin masterloads");
+        Host.RunSeconds(1);
+        Assert.Equal("Level1", Game.Scene);
+        Assert.True(Mission.Player.GetComponent<PhotonView>().isMine);
+        Assert.Same(GameController.player, GameController.networkPlayer);
+        Host.RunSeconds(3);
+        Assert.DoesNotContain(Host.Objects, g => g.GetComponent<EnemyHealth>() != null);
+    }
+
+    [Fact]
+    public void NoPartnerWithinThirtySecondsCancelAndNoConnectionGiveTheChargeBack()
+    {
+        Game.Fresh();
+        Game.Do("standin online");
+        Game.ToMenu();
+        Game.Save.SetRequestOnlineUnLimited();
+        ToReady();
+        Game.Do("click Menu/ReadyPanel/Online");
+        Host.RunSeconds(1);
+        Assert.Equal(2, Charge.Charge);
+        Host.RunSeconds(31);
+        Assert.Equal(3, Charge.Charge);
+        Assert.False(PhotonNetwork.connected);
+        Assert.Equal(GameType.General, GameController.instance.gameType);
+        Assert.True(Game.Active("Menu/InfoPanel"));
+
+        Game.Do("click Menu/ReadyPanel/Online");
+        Host.RunSeconds(1);
+        Game.Do("click Menu/ReadyPanel/Online");
+        Assert.Equal(3, Charge.Charge);
+        Assert.False(PhotonNetwork.connected);
+
+        Game.Do("standin offline");
+        Game.Do("click Menu/ReadyPanel/Online");
+        Host.RunSeconds(2);
+        Assert.True(Game.Logged("NoConnection"));
+        Assert.Equal(3, Charge.Charge);
+        Assert.False(PhotonNetwork.connected);
+        Assert.Equal(System.Collections.Fa.faConvert("لطفا به اینترنت متصل شوید "), Game.Text("Menu/InfoPanel/InfoText"));
+    }
+
+    [System.Runtime.InteropServices.DllImport("ArioSdk")] static extern void StandIn_SetBillingPaid(int paid);
+
+    [Fact]
+    public void AnEmptyChargeIsRefilledByCoinsByVideoOrMadeInfiniteByAPurchase()
+    {
+        Game.Fresh();
+        Game.ToMenu();
+        Game.Save.SetRequestOnlineUnLimited();
+        ToReady();
+        Charge.SubtractCharge();
+        Charge.SubtractCharge();
+        Charge.SubtractCharge();
+        Assert.Equal(0, Charge.Charge);
+        Game.Do("click Menu/ReadyPanel/Online");
+        Assert.True(Game.Active("Menu/ChargePanel"));
+        Game.Do("click Menu/ChargePanel/Coins");
+        Assert.Equal(3, Charge.Charge);
+        Assert.Equal(55, (int)Game.Save.coinsCount);
+        Game.Do("click Menu/ChargePanel/Coins");
+        Assert.Equal(55, (int)Game.Save.coinsCount);
+        Assert.True(Game.Active("Menu/InfoPanel"));
+
+        Charge.SubtractCharge();
+        Charge.SubtractCharge();
+        Charge.SubtractCharge();
+        Game.Do("click Menu/ChargePanel/Close");
+        Host.RunSeconds(0.5f);
+        Game.Do("click Menu/ReadyPanel/Online");
+        Host.RunFrames(3);
+        Assert.True(Game.Get<Button>("Menu/ChargePanel/Video").interactable);
+        Game.Do("click Menu/ChargePanel/Video");
+        Host.RunSeconds(0.5f);
+        Assert.Equal(3, Charge.Charge);
+
+        Game.Do("click Menu/ChargePanel/Infinity");
+        Host.RunFrames(3);
+        Assert.False(Charge.Infinity);
+        Assert.True(Game.Logged("Purchase online_infinity : UserCancelled"));
+        StandIn_SetBillingPaid(1);
+        try
+        {
+            Game.Do("click Menu/ChargePanel/Infinity");
+            Host.RunFrames(3);
+        }
+        finally { StandIn_SetBillingPaid(0); }
+        Assert.True(Charge.Infinity);
+        Assert.True(Charge.SubtractCharge());
+        Assert.Equal(3, Charge.Charge);
+    }
+}
