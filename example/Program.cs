@@ -26,7 +26,7 @@ namespace Example
   show <path>               an object's state and text
   tree [path] [depth]       the object hierarchy
   scene                     the active scene
-  standin <partner|leave|openroom|masterloads|offline|online|adfail|adskip|unityfail|unityskip|paid>   what the outside world does
+  standin <partner|partnerspawns|leave|openroom|masterloads|offline|online|adfail|adskip|unityfail|unityskip|paid>   what the outside world does
   quit";
 
         static HttpListener web;
@@ -113,6 +113,7 @@ namespace Example
                 case "partner": PhotonNetwork.StandIn.PartnerJoins(); break;
                 case "leave": PhotonNetwork.StandIn.PartnerLeaves(); break;
                 case "openroom": PhotonNetwork.StandIn.OpenRoomElsewhere(); break;
+                case "partnerspawns": PhotonNetwork.StandIn.PartnerInstantiates(CharacterManager.instance.playerObject.name, GameController.instance.startPosition); break;
                 case "masterloads": PhotonNetwork.StandIn.MasterLoadsScene((int)GameController.sceneNumber); break;
                 case "offline": Environment.SetEnvironmentVariable("WWW_HOST", "127.0.0.1:9"); break;
                 case "online": Online(); break;

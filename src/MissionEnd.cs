@@ -314,7 +314,7 @@ public class MissionEnd : MonoBehaviour {
     [PunRPC]
     public void DestroyNetworkPlayer()
     {
-        UIManager.instance.DisplayNetworkDestroy();
+        UIManager.instance.StartCoroutine(UIManager.instance.DisplayNetworkDestroy());
     }
     [PunRPC]
     public void DisplayNetworkPlayerScore(int count)

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using System.Linq;
 using DefendersOfShrine;
 using UnityEngine;
@@ -156,5 +157,78 @@ public class OnlineTests
         Assert.True(Charge.Infinity);
         Assert.True(Charge.SubtractCharge());
         Assert.Equal(3, Charge.Charge);
+    }
+}
+
+public class NetworkMissionTests
+{
+    static void EnterNetworkMission()
+    {
+        Game.Fresh();
+        Game.Do("standin online");
+        Game.ToMenu();
+        Game.Save.SetRequestOnlineUnLimited();
+        Game.Do("click Menu/StartPanel/Play");
+        Game.Do("click Menu/MapPanel/Deploy");
+        Game.Do("click Menu/ReadyPanel/Online");
+        Host.RunSeconds(1);
+        Game.Do("standin partner");
+        Host.RunSeconds(5);
+        Game.Do("standin partnerspawns");
+        Host.RunFrames(2);
+        Assert.False(GameController.gameIsFinished);
+        Assert.NotSame(GameController.player, GameController.networkPlayer);
+        Mission.SkipOffer();
+    }
+
+    [Fact]
+    public void HealthShotsHelpAndTheFinishGoThroughRpcs()
+    {
+        EnterNetworkMission();
+        Assert.Equal(DefendersOfShrine.GameType.Network, GameController.instance.gameType);
+        Mission.Quiet();
+        var enemy = PhotonNetwork.Instantiate("EnemyDagger", new Vector3(4, 0, 0), Quaternion.identity, 0);
+        enemy.GetComponent<EnemyHealth>().fullHealth = 85;
+        Host.RunFrames(1);
+        Game.Do("press HUD/Shoot");
+        Game.Do("release HUD/Shoot");
+        Host.RunSeconds(0.3f);
+        Assert.Equal("27", Game.Text("HUD/Magazine"));
+        Assert.Equal(70f / 85f, Mission.Health(enemy), 2);
+
+        Mission.Player.DecreaseHealthAmount(80);
+        Assert.Equal("20", Game.Text("HUD/HealthText"));
+        Assert.Equal(0.2f, Game.Find("Player1(Clone)/NetworkHealth/Bar").transform.localScale.x, 2);
+        Assert.True(UIManager.instance.bloodyPageTween.IsPlaying());
+        Game.Do("click HUD/Items/Item1");
+        Assert.Equal("70", Game.Text("HUD/HealthText"));
+        Mission.Player.currentCapacity = 3;
+        Game.Do("click HUD/Items/Item0");
+        Assert.Equal("17", Game.Text("HUD/Magazine"));
+
+        int level = Game.Save.gameLevel;
+        MissionEnd.instance.Finish(true);
+        Assert.True(GameController.gameIsFinished);
+        Assert.Equal(level + 1, (int)Game.Save.gameLevel);
+        Assert.Contains("DisplayNetworkPlayerScore", PhotonNetwork.StandIn.SentToOthers);
+        CoinUI.instance.coinCounter = 40;
+        Host.RunSeconds(3.5f);
+        Assert.True(Game.Active("HUD/GameOverPanel"));
+        Assert.Equal(95, (int)Game.Save.coinsCount);
+        Host.RunSeconds(11);
+        Assert.False(PhotonNetwork.connected);
+    }
+
+    [Fact]
+    public void APartnerLeavingMidMissionReturnsToTheMenuAndGivesTheChargeBack()
+    {
+        EnterNetworkMission();
+        Assert.Equal(2, ScrChargeManager.Instance.Charge);
+        Game.Do("standin leave");
+        Host.RunSeconds(1);
+        Assert.Equal(DefendersOfShrine.GameType.General, GameController.instance.gameType);
+        Host.RunSeconds(14);
+        Assert.Equal("Start", Game.Scene);
+        Assert.Equal(3, ScrChargeManager.Instance.Charge);
     }
 }

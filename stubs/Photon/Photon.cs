@@ -185,13 +185,18 @@ public static class PhotonNetwork
         var prefab = Host.Prefab(prefabName);
         if (prefab == null) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)"); return null; }
         if (!connected) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: Disconnected"); return null; }
+        return Spawn(prefab, position, rotation, player);
+    }
+
+    static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, PhotonPlayer owner)
+    {
         // As PUN does, the views of the blueprint get their owner and id before the copy, so they hold in Awake.
         var views = prefab.GetComponentsInChildrenAll<PhotonView>().ToList();
-        foreach (var v in views) { v.ownerId = player.ID; v.viewID = player.ID * 1000 + ++lastViewId; }
+        foreach (var v in views) { v.ownerId = owner.ID; v.viewID = owner.ID * 1000 + ++lastViewId; }
         GameObject go;
         try { go = UnityEngine.Object.Instantiate(prefab, position, rotation); }
         finally { foreach (var v in views) { v.ownerId = 0; v.viewID = 0; } }
-        var info = new PhotonMessageInfo { sender = player, photonView = go.GetComponent<PhotonView>(), timestamp = Time.time };
+        var info = new PhotonMessageInfo { sender = owner, photonView = go.GetComponent<PhotonView>(), timestamp = Time.time };
         go.SendMessage("OnPhotonInstantiate", info);
         return go;
     }
@@ -227,6 +232,16 @@ public static class PhotonNetwork
                 var who = remote; remote = null;
                 if (who.IsMasterClient) player.IsMasterClient = true;
                 Callback("OnPhotonPlayerDisconnected", who);
+            });
+        }
+        /// <summary>The partner's client instantiates a networked prefab (its own player, say): the copy appears here, not owned by this client.</summary>
+        public static void PartnerInstantiates(string prefabName, Vector3 position)
+        {
+            Later(() =>
+            {
+                var prefab = Host.Prefab(prefabName);
+                if (remote == null || prefab == null) { Debug.LogError("partner cannot instantiate " + prefabName); return; }
+                Spawn(prefab, position, Quaternion.identity, remote);
             });
         }
         /// <summary>The room's master (the other player) loads a scene; with automaticallySyncScene this client follows.</summary>
