@@ -13,6 +13,7 @@ public static class Game
     /// <summary>A first run: fresh saves, every engine and game static cleared, scenes registered.</summary>
     public static void Fresh(int seed = 1)
     {
+        if (DataDir != null && Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
         DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", DataDir);
         Environment.SetEnvironmentVariable("WWW_HOST", "127.0.0.1:9");
