@@ -321,21 +321,25 @@ namespace Example
             return Node("List", content.transform).transform;
         }
 
+        /// <summary>The weapon list (13 guns) and the item list (6 items) that the shop and the inventory both hold.</summary>
+        static (GameObject weapons, GameObject items) GunsAndItems(Transform panel, bool inventory, StartSceneUIManager ui, ShopManager shop, Text[] clip, Text[] power, Text[] price, Text[] itemPrice)
+        {
+            var weapons = Node("Weapons", panel);
+            var wl = List(weapons.transform);
+            for (int i = 0; i < 13; i++) GunEntry(wl, i, inventory, ui, shop, clip, power, price);
+            var items = Node("Items", panel, false);
+            var il = List(items.transform);
+            for (int i = 0; i < 6; i++) ItemEntry(il, i, inventory, ui, shop, itemPrice);
+            return (weapons, items);
+        }
+
         static void BuildInventory(Transform menu, StartSceneUIManager ui, ShopManager shop)
         {
             var inv = Node("InventoryPanel", menu, false).transform;
             ui.inventoryPanel = inv.gameObject;
             ui.inventory = new InventoryPanel();
-            var weapons = Node("Weapons", inv);
-            ui.inventory.weaponPanel = weapons;
-            ui.gunClipTextSelect = new Text[13]; ui.gunPowerTextSelect = new Text[13]; ui.gunPriceSelect = new Text[13];
-            var wl = List(weapons.transform);
-            for (int i = 0; i < 13; i++) GunEntry(wl, i, true, ui, shop, ui.gunClipTextSelect, ui.gunPowerTextSelect, ui.gunPriceSelect);
-            var items = Node("Items", inv, false);
-            ui.inventory.itemPanel = items;
-            ui.itemPriceSelect = new Text[6];
-            var il = List(items.transform);
-            for (int i = 0; i < 6; i++) ItemEntry(il, i, true, ui, shop, ui.itemPriceSelect);
+            ui.gunClipTextSelect = new Text[13]; ui.gunPowerTextSelect = new Text[13]; ui.gunPriceSelect = new Text[13]; ui.itemPriceSelect = new Text[6];
+            (ui.inventory.weaponPanel, ui.inventory.itemPanel) = GunsAndItems(inv, true, ui, shop, ui.gunClipTextSelect, ui.gunPowerTextSelect, ui.gunPriceSelect, ui.itemPriceSelect);
             TextBtn(inv, "Back", "Back", () => ui.BackToReadyPanel());
         }
 
@@ -344,16 +348,8 @@ namespace Example
             var panel = Node("ShopPanel", menu, false).transform;
             ui.shopPanel = panel.gameObject;
             ui.shop = new ShopPanel();
-            var weapons = Node("Weapons", panel);
-            ui.shop.weaponPanel = weapons;
-            ui.gunClipText = new Text[13]; ui.gunPowerText = new Text[13]; ui.gunPrice = new Text[13];
-            var wl = List(weapons.transform);
-            for (int i = 0; i < 13; i++) GunEntry(wl, i, false, ui, shop, ui.gunClipText, ui.gunPowerText, ui.gunPrice);
-            var items = Node("Items", panel, false);
-            ui.shop.itemPanel = items;
-            ui.itemPrice = new Text[6];
-            var il = List(items.transform);
-            for (int i = 0; i < 6; i++) ItemEntry(il, i, false, ui, shop, ui.itemPrice);
+            ui.gunClipText = new Text[13]; ui.gunPowerText = new Text[13]; ui.gunPrice = new Text[13]; ui.itemPrice = new Text[6];
+            (ui.shop.weaponPanel, ui.shop.itemPanel) = GunsAndItems(panel, false, ui, shop, ui.gunClipText, ui.gunPowerText, ui.gunPrice, ui.itemPrice);
             var characters = Node("Characters", panel, false);
             ui.shop.characterPanel = characters;
             ui.characterPrice = new Text[7]; ui.characterHealth = new Text[7];

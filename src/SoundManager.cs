@@ -66,11 +66,7 @@ public class SoundManager : MonoBehaviour
     /// </summary>
     public void PlayBack(AudioClip clip)
     {
-        musicSource.Stop();
-        musicSource.clip = clip;
-        musicSource.loop = true;
-        musicSource.mute = mute;
-        musicSource.Play();
+        PlayMusic(clip, true);
     }
 
     /// <summary>
@@ -78,9 +74,14 @@ public class SoundManager : MonoBehaviour
     /// </summary>
     public void PlayBack2(AudioClip clip)
     {
+        PlayMusic(clip, false);
+    }
+
+    private void PlayMusic(AudioClip clip, bool loop)
+    {
         musicSource.Stop();
         musicSource.clip = clip;
-        musicSource.loop = false;
+        musicSource.loop = loop;
         musicSource.mute = mute;
         musicSource.Play();
     }
