@@ -54,7 +54,6 @@ namespace DG.Tweening
             Host.OnFrame += Update;
             Host.OnReset += () => tweens.Clear();
         }
-        public static int TotalPlayingTweens() => tweens.Count(t => t.playing && !t.killed);
 
         internal static Tweener Make<T>(object target, float duration, Func<T> get, Action<T> set, Func<T> end, Func<T, T, float, T> lerp, Func<object, T> convert = null)
         {

@@ -99,17 +99,14 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; internal set; }
-        internal static void Press(KeyCode k) { down.Add(k); pressed.Add(k); }
-        internal static void EndFrame() { foreach (var k in down) pressed.Remove(k); down.Clear(); }
-        internal static void Reset() { down.Clear(); pressed.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
+        internal static void Press(KeyCode k) { down.Add(k); }
+        internal static void EndFrame() { down.Clear(); }
+        internal static void Reset() { down.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-        public static bool GetKey(KeyCode k) => pressed.Contains(k);
         public static float GetAxis(string axis) => axes.TryGetValue(axis, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axis) => Math.Sign(GetAxis(axis));
-        public static bool GetMouseButton(int b) => false;
     }
 
     /// <summary>A real HTTP GET. The URL's host (and port) is replaced by the setting WWW_HOST
@@ -222,7 +219,7 @@ namespace UnityEngine
     }
 
     public class Renderer : Component { public bool enabled = true; }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; public bool flipX; }
+    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[0];

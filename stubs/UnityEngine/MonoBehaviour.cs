@@ -48,7 +48,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForSecondsRealtime : YieldInstruction { internal readonly float seconds; public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
@@ -59,7 +58,6 @@ namespace UnityEngine
         public void Reset() { }
     }
     public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> p; public WaitUntil(Func<bool> p) { this.p = p; } public override bool keepWaiting => !p(); }
-    public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> p) { this.p = p; } public override bool keepWaiting => p(); }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -99,7 +97,6 @@ namespace UnityEngine
                 waitFrame = Host.frame;
                 waitFixed = Host.fixedSteps;
                 if (y is WaitForSeconds w) waitUntil = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime wr) waitUntil = Time.unscaledTime + wr.seconds;
                 return;
             }
         }
@@ -112,7 +109,6 @@ namespace UnityEngine
                 case WaitForFixedUpdate _: return phase == Host.Phase.Fixed && Host.fixedSteps > waitFixed;
                 case WaitForEndOfFrame _: return phase == Host.Phase.EndOfFrame;
                 case WaitForSeconds _: return phase == Host.Phase.Update && Time.time >= waitUntil;
-                case WaitForSecondsRealtime _: return phase == Host.Phase.Update && Time.unscaledTime >= waitUntil;
                 case CustomYieldInstruction c: return phase == Host.Phase.Update && !c.keepWaiting;
                 case AsyncOperation a: return phase == Host.Phase.Update && a.isDone;
                 case Coroutine c: return phase == Host.Phase.Update && c.done;

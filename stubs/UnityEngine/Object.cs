@@ -38,13 +38,11 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone.Of(original, null, null, parent);
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!Dead(obj)) Host.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!Dead(obj)) Host.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject.dontDestroy = true;
         }
-        public static T FindObjectOfType<T>() where T : Object => Host.Live().SelectMany(g => g.components).OfType<T>().FirstOrDefault(c => !c.destroyed);
     }
 
     public sealed class GameObject : Object
@@ -90,13 +88,6 @@ namespace UnityEngine
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public Component GetComponent(Type t) => components.FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>()
-        {
-            var own = GetComponent<T>();
-            if (own != null && !(own is Object o && !o)) return own;
-            foreach (var child in transform.children) { var r = child.gameObject.GetComponentInChildren<T>(); if (r != null) return r; }
-            return default;
-        }
 
         public void SendMessage(string method) => SendMessage(method, null);
         public void SendMessage(string method, object value)
@@ -127,7 +118,6 @@ namespace UnityEngine
             }
             return Host.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => Host.Live().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
     }
 
     public class Component : Object
@@ -139,7 +129,6 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type t) => gameObject.GetComponent(t);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public void SendMessage(string method) => gameObject.SendMessage(method);
         public void SendMessage(string method, object value) => gameObject.SendMessage(method, value);
@@ -188,7 +177,6 @@ namespace UnityEngine
             if (i < 0 || i >= children.Count) throw new UnityException("Transform child out of bounds: " + name + "[" + i + "]");
             return children[i];
         }
-        public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
         public Transform Find(string n)
         {
             Transform cur = this;
@@ -223,7 +211,6 @@ namespace UnityEngine
         }
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
-        public void Translate(Vector3 d) { position += d; }
     }
 
     public class UnityException : Exception { public UnityException(string m) : base(m) { } }

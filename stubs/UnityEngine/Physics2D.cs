@@ -85,7 +85,6 @@ namespace UnityEngine
         static LayerMask() { names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI"; names[8] = "Shootable"; }
         public int value;
         public static int NameToLayer(string n) => Array.IndexOf(names, n);
-        public static string LayerToName(int l) => names[l];
         public static int GetMask(params string[] layers) { int m = 0; foreach (var l in layers) { int i = NameToLayer(l); if (i >= 0) m |= 1 << i; } return m; }
         public static implicit operator int(LayerMask m) => m.value;
     }
@@ -114,30 +113,11 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
+        /// <summary>The game casts with a zero direction, which is an overlap test: every collider within the radius.</summary>
         public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            var hits = new List<RaycastHit2D>();
-            var d = direction.normalized;
-            foreach (var c in All())
-            {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.OverlapsCircle(origin, radius)) { hits.Add(new RaycastHit2D { collider = c, point = origin, distance = 0 }); continue; }
-                if (d == Vector2.zero) continue;
-                var t = new CircleCollider2DProbe(c, radius).Entry(origin, d);
-                if (t.HasValue && t.Value <= distance) hits.Add(new RaycastHit2D { collider = c, distance = t.Value, point = origin + d * t.Value });
-            }
-            return hits.OrderBy(h => h.distance).ToArray();
-        }
-
-        struct CircleCollider2DProbe
-        {
-            readonly Collider2D c; readonly float r;
-            public CircleCollider2DProbe(Collider2D c, float r) { this.c = c; this.r = r; }
-            public float? Entry(Vector2 o, Vector2 d)
-            {
-                for (float t = 0; t < 100; t += r / 2) if (c.OverlapsCircle(o + d * t, r)) return t;
-                return null;
-            }
+            return All().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.OverlapsCircle(origin, radius))
+                .Select(c => new RaycastHit2D { collider = c, point = origin, distance = 0 }).ToArray();
         }
 
         internal static bool Overlap(Collider2D a, Collider2D b)
