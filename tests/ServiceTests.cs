@@ -226,11 +226,11 @@ public class RewardTests
         Assert.StartsWith("03:59", Game.Text("Menu/StartPanel/TimedLeft"));
         Host.Log.Clear();
         Game.Do("call TimedRewards.ClaimReward 1");
-        Assert.False(Game.Logged("25"));
+        Assert.DoesNotContain("25", Host.Log);
         PlayerPrefs.SetString("TimedRewardsTime", System.DateTime.Now.AddHours(-5).Ticks.ToString());
         Host.RunFrames(1);
         Game.Do("call TimedRewards.ClaimReward 1");
-        Assert.True(Game.Logged("25"));
+        Assert.Contains("25", Host.Log);
     }
 }
 
