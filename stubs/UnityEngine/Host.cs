@@ -101,7 +101,7 @@ namespace UnityEngine
             foreach (var op in asyncOps.ToList())
             {
                 if (op.progress < 0.9f) op.progress = Math.Min(0.9f, op.progress + 0.45f);
-                else if (op.allowSceneActivation) { asyncOps.Remove(op); pendingScene = op.scene; op.loading = true; }
+                else if (op.allowSceneActivation) { asyncOps.Remove(op); pendingScene = op.scene; activating = op; }
             }
             if (pendingScene >= 0) DoSceneLoad();
         }
@@ -262,10 +262,9 @@ namespace UnityEngine
             try { scenes[index].build(); }
             catch (Exception ex) { Report(ex); }
             finally { EndBuild(); }
-            foreach (var op in asyncOps.Concat(loadingOps).Where(o => o.loading).ToList()) { op.isDone = true; op.progress = 1f; }
-            loadingOps.RemoveAll(o => o.isDone);
+            if (activating != null) { activating.isDone = true; activating.progress = 1f; activating = null; }
         }
-        internal static readonly List<AsyncOperation> loadingOps = new List<AsyncOperation>();
+        static AsyncOperation activating;
 
         // ---------------------------------------------------------------- quitting and resetting
         internal static void RequestQuit()
@@ -282,7 +281,7 @@ namespace UnityEngine
         {
             foreach (var go in live.Where(g => g.transform.parent == null).ToList()) Guard(() => DestroyNow(go));
             foreach (var go in live) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
-            live.Clear(); building.Clear(); toDestroy.Clear(); coroutines.Clear(); invokes.Clear(); asyncOps.Clear(); loadingOps.Clear();
+            live.Clear(); building.Clear(); toDestroy.Clear(); coroutines.Clear(); invokes.Clear(); asyncOps.Clear(); activating = null;
             scenes.Clear(); prefabs.Clear(); Log.Clear(); Errors.Clear();
             pendingScene = -1; frame = 0; fixedSteps = 0; fixedAccum = 0; Quit = false;
             Time.time = Time.unscaledTime = Time.deltaTime = 0; Time.timeScale = 1;
@@ -313,7 +312,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal int scene;
-        internal bool loading;
         public bool allowSceneActivation = true;
         public float progress { get; internal set; }
         public bool isDone { get; internal set; }
@@ -338,7 +336,6 @@ namespace UnityEngine.SceneManagement
         {
             var op = new AsyncOperation { scene = index };
             Host.asyncOps.Add(op);
-            Host.loadingOps.Add(op);
             return op;
         }
         public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(Host.SceneIndex(name));
