@@ -85,13 +85,13 @@ namespace UnityEngine
                 {
                     if (f.IsNotSerialized || f.IsInitOnly) continue;
                     if (!all && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    var v = Remap(f.GetValue(src), f.FieldType, map, all);
+                    var v = Remap(f.GetValue(src), map, all);
                     if (!ReferenceEquals(v, Skip)) f.SetValue(dst, v);
                 }
             }
         }
 
-        static object Remap(object v, Type declared, Dictionary<Object, Object> map, bool all)
+        static object Remap(object v, Dictionary<Object, Object> map, bool all)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var n) ? n : o;
@@ -101,13 +101,13 @@ namespace UnityEngine
             {
                 var et = t.GetElementType();
                 var res = Array.CreateInstance(et, arr.Length);
-                for (int i = 0; i < arr.Length; i++) { var e = Remap(arr.GetValue(i), et, map, all); res.SetValue(ReferenceEquals(e, Skip) ? null : e, i); }
+                for (int i = 0; i < arr.Length; i++) { var e = Remap(arr.GetValue(i), map, all); res.SetValue(ReferenceEquals(e, Skip) ? null : e, i); }
                 return res;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var res = (IList)Activator.CreateInstance(t);
-                foreach (var e in (IList)v) { var r = Remap(e, t.GetGenericArguments()[0], map, all); res.Add(ReferenceEquals(r, Skip) ? null : r); }
+                foreach (var e in (IList)v) { var r = Remap(e, map, all); res.Add(ReferenceEquals(r, Skip) ? null : r); }
                 return res;
             }
             if (t.GetCustomAttribute<SerializableAttribute>() != null && t.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(t))

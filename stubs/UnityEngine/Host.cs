@@ -40,9 +40,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- registration
         public static void RegisterScene(int buildIndex, string name, Action build) { scenes[buildIndex] = (name, build); }
-        public static int SceneCount => scenes.Count;
         internal static int SceneIndex(string name) => scenes.First(s => s.Value.name == name).Key;
-        internal static string SceneName(int index) => scenes[index].name;
 
         /// <summary>Builds an asset (a prefab): objects made inside get no Awake and no frames.</summary>
         public static GameObject Asset(Func<GameObject> build)
