@@ -94,7 +94,7 @@ namespace UnityEngine
             Resume(Phase.EndOfFrame);
             Input.EndFrame();
 
-            foreach (var d in toDestroy.Where(d => d.due <= Time.time).ToList()) { toDestroy.Remove(d); DestroyNow(d.obj); }
+            DestroyDue();
             coroutines.RemoveAll(c => c.done);
             foreach (var op in asyncOps.ToList())
             {
@@ -102,6 +102,11 @@ namespace UnityEngine
                 else if (op.allowSceneActivation) { asyncOps.Remove(op); pendingScene = op.scene; activating = op; }
             }
             if (pendingScene >= 0) DoSceneLoad();
+        }
+
+        static void DestroyDue()
+        {
+            foreach (var d in toDestroy.Where(d => d.due <= Time.time).ToList()) { toDestroy.Remove(d); DestroyNow(d.obj); }
         }
 
         static IEnumerable<MonoBehaviour> Behaviours() =>
@@ -260,6 +265,7 @@ namespace UnityEngine
             try { scenes[index].build(); }
             catch (Exception ex) { Report(ex); }
             finally { EndBuild(); }
+            DestroyDue(); // an object destroyed in its Awake during the load never gets Start
             if (activating != null) { activating.isDone = true; activating.progress = 1f; activating = null; }
         }
         static AsyncOperation activating;
