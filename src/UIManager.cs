@@ -407,9 +407,9 @@ public class UIManager : MonoBehaviour
 
     public void PunchScaleItems(ItemType typeItem)
     {
-        // Find returns null when no item slot has this type, and the call below would then throw.
+        // Find returns null when no item slot has this type: then there is no slot to punch.
         ItemFeatures item = itemFeatures.Find(s => s.itemType == typeItem);
-        item.PunchScale();
+        if (item != null) item.PunchScale();
     }
 
     void LevelFill(int level, int exp)

@@ -79,9 +79,22 @@ public class EndTests
     [Fact]
     public void SaveMeCostsRisingCoinsOrAVideo()
     {
-        Mission.Enter(1);
+        // a loadout without the Health item (magazine and magnet): no item slot to punch at low health
+        Game.Fresh();
+        Game.ToMenu();
+        Game.Do("click Menu/StartPanel/Play");
+        Game.Do("click Menu/MapPanel/Deploy");
+        Game.Do("click Menu/ReadyPanel/Items/Slot1");
+        Game.Do("click Menu/InventoryPanel/Items/Content/List/Item1/Card");
+        Game.Do("click Menu/InventoryPanel/Items/Content/List/Item3/Card");
+        Game.Do("click Menu/InventoryPanel/Back");
+        Game.Do("click Menu/ReadyPanel/Go");
+        Host.RunSeconds(4);
+        Mission.SkipOffer();
         Mission.Quiet();
-        Mission.Player.DecreaseHealthAmount(10000);
+        Assert.DoesNotContain(CharacterManager.instance.playerData.item, i => i.index == (int)ItemType.Health);
+        for (int i = 0; i < 10; i++) Mission.Player.DecreaseHealthAmount(10);
+        Assert.True(Game.Active("HUD/SaveMePanel"));
         Assert.Equal(0, Time.timeScale);
         Assert.Equal("30", Game.Text("HUD/SaveMePanel/Cost"));
         Game.Do("click HUD/SaveMePanel/CoinButton");
