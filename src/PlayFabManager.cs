@@ -93,13 +93,13 @@ public class PlayFabManager : MonoBehaviour
         PlayFabClientAPI.LoginWithPlayFab(request, result =>
         {
             Debug.Log("Login done : " + username);
-            // A sign-in on a device that has no saved account records the account signed in to.
-            SaveAndLoad.instance.SaveTheRegistrationData(username, null, password);
+            // Records the account on a device that has none, and sends the player's current stars
+            // and badges; once they are stored, both leaderboards are fetched.
+            LeaderBoardManager.instance.RegistrationDone_Save(username, SaveAndLoad.instance.registrationData.email, password);
             if (isStartScene)
             {
                 StartSceneUIManager.instance.LoginDone();
             }
-            FetchLeaderboards();
         }, error =>
         {
             Debug.Log("Login failed : " + error.GenerateErrorReport());
