@@ -1,4 +1,4 @@
-// The start: loads scene 0 (or the scene named by the first argument, e.g. "test" for
+// The start: loads scene 0 (or the scene named by the first argument: 1 the menu, "test"
 // EditorTestGame's scene), then reads typed commands from standard input and drives the engine
 // stand-in's loop with them. Everything the game logs is printed.
 using System;
@@ -26,8 +26,9 @@ namespace Example
   show <path>               an object's state and text
   tree [path] [depth]       the object hierarchy
   scene                     the active scene
-  standin <partner|partnerspawns|leave|openroom|masterloads|offline|online|adfail|adskip|unityfail|unityskip|paid>   what the outside world does
-  quit";
+  standin <partner|partnerspawns|leave|openroom|masterloads|offline|online|adfail|adskip|unityfail|unityskip>   what the outside world does
+  quit
+start: dotnet run --project example [-- 1 | -- test]   the intro; 1 the menu (the missions are reached from it); test EditorTestGame's scene";
 
         static HttpListener web;
 

@@ -17,7 +17,7 @@ public class LeaderboardTests
             bool done = false;
             PlayFabClientAPI.RegisterPlayFabUser(new RegisterPlayFabUserRequest { Username = "rival" + i, Password = "12345678" }, r =>
                 PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest { Statistics = new List<StatisticUpdate> {
-                    new StatisticUpdate { StatisticName = "FreedomFighters-Manually", Value = stars - i }, new StatisticUpdate { StatisticName = "DS-score", Value = stars - i } } }, _ => done = true, null), null);
+                    new StatisticUpdate { StatisticName = PlayFabManager.StarsStatistic, Value = stars - i }, new StatisticUpdate { StatisticName = PlayFabManager.NeshanStatistic, Value = stars - i } } }, _ => done = true, null), null);
             while (!done) Host.RunFrames(1);
         }
     }
@@ -56,6 +56,7 @@ public class LeaderboardTests
         bool registered = false;
         PlayFabClientAPI.RegisterPlayFabUser(new RegisterPlayFabUserRequest { Username = "sara", Password = "12345678" }, r => registered = true, null);
         while (!registered) Host.RunFrames(1);
+        Assert.Equal(41, Game.Save.IncreaseScores(40)); // stars earned after registering
         Game.Do("click Menu/StartPanel/Leaderboard");
         Game.Do("click Menu/RegistrationPanel/GotoLogin");
         Game.Do("call InputFieldManager.InputUsername sara");
@@ -67,6 +68,7 @@ public class LeaderboardTests
         int me = around.IndexOf("sara");
         Assert.True(me >= 0);
         Assert.Equal((Color)LeaderBoardManager.instance.selectedColorTile, Game.Get<Image>("Menu/LeaderboardPanel/StarsAround/Row" + me).color);
+        Assert.Equal("41", Game.Text("Menu/LeaderboardPanel/StarsAround/Row" + me + "/Score/Value"));
         Assert.Equal("rival0", Game.Text("Menu/LeaderboardPanel/Stars/Row0/Name"));
     }
 
@@ -128,7 +130,12 @@ public class StoreAndAdTests
     {
         Game.Fresh();
         Game.ToMenu();
-        Game.Do("click Menu/StartPanel/Buy");
+        // back from a mission first: the menu's second ad object must not take the ad callbacks
+        Game.ToMission();
+        Game.Do("click HUD/Pause");
+        Game.Do("click HUD/PausePanel/Menu");
+        Host.RunSeconds(5);
+        Game.Do("click Menu/MapPanel/Buy");
         for (int i = 0; i < 7; i++)
         {
             Host.RunFrames(2);

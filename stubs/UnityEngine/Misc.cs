@@ -32,7 +32,7 @@ namespace UnityEngine
         public static string companyName = "Galbeza";
         public static string productName = "DefendersOfShrine";
         public static string version = "4.2.3";
-        public static string identifier = "ir.Evlenor.FreedomFighters";
+        public static string identifier = "com.example.shooter";
         public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         /// <summary>Folder for PlayerPrefs and saved files: the environment variable UNITY_PERSISTENT_DATA, else ./PersistentData.</summary>
