@@ -130,8 +130,8 @@ public class AdvertisementVideo : MonoBehaviour
     }
 
     /// <summary>
-    /// Grants the reward for the current type once Tapligh confirms the token; SaveTapsellCount is
-    /// called only on this path, not in the Unity Ads handler.
+    /// Grants the reward for the current type once Tapligh confirms the token; each granted view
+    /// counts toward the daily cap through SaveTapsellCount, as in the Unity Ads handler.
     /// </summary>
     void OnVerifyListener(TokenResult tokenResult)
     {
@@ -356,12 +356,15 @@ public class AdvertisementVideo : MonoBehaviour
         switch (result)
         {
             case ShowResult.Finished:
+                // The shown ad is used up, so the checks the rewards below run load a new one.
+                isAdAvailabale = false;
 
                 if (type == TapsellType.Buying)
                 {
                     var temp = SaveAndLoad.instance.IncreaseCoins(25);
                     ShopManager.instance.UpdateCoins();
                     SoundManager.instance.PurchaseDone();
+                    SaveAndLoad.instance.SaveTapsellCount();
 
                     Analytics.CustomEvent("ad-video", new Dictionary<string, object>
                     {
@@ -372,6 +375,7 @@ public class AdvertisementVideo : MonoBehaviour
                 {
                     advertiseDoubleCoinBtn.interactable = false;
                     UIManager.instance.DoubleCoinRequested();
+                    SaveAndLoad.instance.SaveTapsellCount();
 
                     Analytics.CustomEvent("ad-video", new Dictionary<string, object>
                     {
@@ -381,6 +385,7 @@ public class AdvertisementVideo : MonoBehaviour
                 if (type == TapsellType.SaveMe)
                 {
                     GameController.instance.SaveMeDone(false);
+                    SaveAndLoad.instance.SaveTapsellCount();
 
                     Analytics.CustomEvent("ad-video", new Dictionary<string, object>
                     {
@@ -390,6 +395,7 @@ public class AdvertisementVideo : MonoBehaviour
                 if (type == TapsellType.charge)
                 {
                     ScrChargeManager.Instance.FullCharge();
+                    SaveAndLoad.instance.SaveTapsellCount();
 
                     Analytics.CustomEvent("ad-video", new Dictionary<string, object>
                     {
@@ -399,6 +405,7 @@ public class AdvertisementVideo : MonoBehaviour
                 if (type == TapsellType.offerRequest)
                 {
                     UIManager.instance.ImplementOfferRequestPanel();
+                    SaveAndLoad.instance.SaveTapsellCount();
 
                     Analytics.CustomEvent("ad-video", new Dictionary<string, object>
                     {
@@ -469,8 +476,9 @@ public class AdvertisementVideo : MonoBehaviour
     }
 
     /// <summary>
-    /// Polls Unity Ads up to 20 times at 0.1 s (about 2 s), then checks once more after 5 s; if
-    /// still not ready, the current type's control is disabled.
+    /// Polls Unity Ads up to 20 times at 0.1 s (about 2 s) and stops at the first ready poll;
+    /// otherwise it checks once more after 5 s, and if still not ready, the current type's control
+    /// is disabled.
     /// </summary>
     IEnumerator CheckUnityAddIsAvailable()
     {
@@ -480,13 +488,13 @@ public class AdvertisementVideo : MonoBehaviour
             if (Advertisement.IsReady())
             {
                 AddUnityAds();
-                break;
+                yield break;
             }
             count += -1;
             yield return new WaitForSeconds(0.1f);
         }
 
-        // This wait runs even when a poll succeeded, so AddUnityAds can then run a second time.
+        // Only reached when no poll succeeded: one more check after 5 s.
         yield return new WaitForSeconds(5);
 
         if (Advertisement.IsReady())

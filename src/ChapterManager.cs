@@ -182,6 +182,13 @@ public class ChapterManager : MonoBehaviour {
 
 		isMoving = true;
 
+		// The lit dot and j follow the map to chapter x.
+		circleShine [j].SetActive (false);
+
+		j = x;
+
+		circleShine [j].SetActive (true);
+
 		transform.DOLocalMoveX (((xvalue) - (300 * x)), 0.25f, false).SetEase (Ease.InOutQuad).OnComplete (() => {
 			isMoving = false;
 		});

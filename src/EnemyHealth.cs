@@ -42,7 +42,8 @@ public class EnemyHealth : MonoBehaviour
     public void DecreaseHealth(int count)
     {
         
-        if(!GameController.gameIsFinished && !GameController.gamePause){
+        // An enemy already at zero has died; hits that reach it before it is gone change nothing.
+        if(!GameController.gameIsFinished && !GameController.gamePause && healthBar > 0){
             if(GameController.instance.gameType==GameType.Network){
                 if(photonView.isMine){
                     // Only the owner forwards the hit; damage from non-owner clients is dropped.
@@ -77,6 +78,9 @@ public class EnemyHealth : MonoBehaviour
     public void DecreaseNetworkHealth(int count)
     {
         Debug.Log(" && DecreaseNetworkHealth");
+        // Hits that arrive after the death, before the networked destroy, are dropped, so the death
+        // rewards and the destroy run once.
+        if (healthBar <= 0) return;
         healthBar-=count;
         if (healthBar <= 0)
         {

@@ -63,9 +63,15 @@ public class EnemyMovement : MonoBehaviour
         transform.position=new Vector3(transform.position.x,transform.position.y,transform.position.y);
 
         if(missionGoal!=MISSION.PROTECTSHRINE){
-            // Enemies more than 20 units from the player are moved back to a random spawn point.
+            // Enemies more than 20 units from the player (online: from both players) are moved back
+            // to a random spawn point; online the owner picks it and every client moves there.
             if(Vector3.Distance(transform.position,GameController.player.position)>20){
-                RePosition(EnemySpawn.instance.spawnPlace[Random.Range(0,EnemySpawn.instance.spawnPlace.Length)].transform.position);
+                if(gameType!=GameType.Network){
+                    RePosition(EnemySpawn.instance.spawnPlace[Random.Range(0,EnemySpawn.instance.spawnPlace.Length)].transform.position);
+                }
+                else if(photonView.isMine && Vector3.Distance(transform.position,GameController.networkPlayer.position)>20){
+                    photonView.RPC("RePosition",PhotonTargets.All,EnemySpawn.instance.spawnPlace[Random.Range(0,EnemySpawn.instance.spawnPlace.Length)].transform.position);
+                }
             }
         }
     }
@@ -237,9 +243,9 @@ public class EnemyMovement : MonoBehaviour
     {
        
         RaycastHit2D hit=Physics2D.Raycast(transform.position,EnemyFront() * transform.right);
-        // Raycast without a range; with no hit, hit.point is zero, so enemies near the origin take
-        // this branch and hit.transform is null.
-        if(Vector2.Distance(transform.position,hit.point)<=bufferDistance){
+        // Raycast without a range; with no hit there is no collider (and hit.point is zero), so a
+        // missing hit takes the plain move below.
+        if(hit.collider!=null && Vector2.Distance(transform.position,hit.point)<=bufferDistance){
             
             if(hit.transform.CompareTag("SmallObject") || hit.transform.CompareTag("BigObject"))
             {
@@ -300,6 +306,7 @@ public class EnemyMovement : MonoBehaviour
         return Mathf.Sign(transform.localScale.x);
     }
 
+    [PunRPC]
     public void RePosition(Vector3 position)
     {
         transform.position=position;   

@@ -132,7 +132,7 @@ public class GameEditor : MonoBehaviour {
 		character = new Character[characterObject.Length];
 
 		// Sattyyar
-		character[0] = new Character ("Hojaji" , characterObject[1], 0, 
+		character[0] = new Character ("Sattyyar" , characterObject[0], 0, 
 			new int[5]{100 , 140 , 240 , 480 , 1500}, 
 			new float[5]{3.2f , 3.6f , 4 , 4.4f , 4.9f},
 			new int [5]{0 , 120 , 680 , 2200 , 4400},

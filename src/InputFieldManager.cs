@@ -35,7 +35,7 @@ public class InputFieldManager : MonoBehaviour {
 			return;
 		}
 		SoundManager.instance.ButtonClick ();
-		PlayFabManager.instance.Registaration (username, username + "@gmail.com", "12345678", username); //connect app to server
+		PlayFabManager.instance.Registaration (username, username + "@gmail.com", password, username); //connect app to server
 		StartSceneUIManager.instance.LoadingDisplay (1);
 	}
 
@@ -45,7 +45,7 @@ public class InputFieldManager : MonoBehaviour {
 			return;
 		}
 		SoundManager.instance.ButtonClick ();
-		PlayFabManager.instance.LoginUserName (username, "12345678"); // get game account data from playfab, where the coins and game amounts are
+		PlayFabManager.instance.LoginUserName (username, password); // get game account data from playfab, where the coins and game amounts are
 		StartSceneUIManager.instance.LoadingDisplay (1);
 	}
 }

@@ -30,8 +30,10 @@ public class ItemTime : MonoBehaviour
 
 	public void ItemUseTime(Item item, int time)
 	{
+		// The same item again restarts its timer: the running one is killed first, so it can't end it.
 		if (item1.sprite.name.Equals(item.shape.name))
 		{
+			itemTime1.DOKill();
 			itemTime1.fillAmount = 1;
 			itemTime1.DOFillAmount(0, time).OnComplete(() =>
 			{
@@ -43,6 +45,7 @@ public class ItemTime : MonoBehaviour
 		}	
 		else if (item2.sprite.name.Equals(item.shape.name))
 		{
+			itemTime2.DOKill();
 			itemTime2.fillAmount = 1;
 			itemTime2.DOFillAmount(0, time).OnComplete(() =>
 			{

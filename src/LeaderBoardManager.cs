@@ -126,7 +126,7 @@ public class LeaderBoardManager : MonoBehaviour
         // the top ten is shown along with the five-row around-player panel.
         if (finalPosition < 10)
         {
-            for (int ggg = 0; ggg < leaderboardEntry_Stars.Count; ggg++)
+            for (int ggg = 0; ggg < recordsOfLeaderboard_Stars.Length; ggg++)
             {
                 if (finalPosition == ggg)
                 {
@@ -218,7 +218,7 @@ public class LeaderBoardManager : MonoBehaviour
         int finalPosition = temp.Find(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower())).Position;
         if (finalPosition < 10)
         {
-            for (int ggg = 0; ggg < leaderboardEntry_Neshan.Count; ggg++)
+            for (int ggg = 0; ggg < recordsOfLeaderboard_Neshan.Length; ggg++)
             {
                 if (finalPosition == ggg)
                 {

@@ -175,7 +175,8 @@ public class MissionEnd : MonoBehaviour {
 
     /// <summary>
     /// In network games this client does not set gameIsFinished itself; NetworkFinish sets it on
-    /// every client once the RPC arrives, so a second call before then sends another RPC.
+    /// every client once the RPC arrives, so a second call before then sends another RPC, which
+    /// NetworkFinish ignores.
     /// </summary>
     public void Finish(bool successful)
     {
@@ -228,6 +229,8 @@ public class MissionEnd : MonoBehaviour {
     [PunRPC]
     public void NetworkFinish(bool successful)
     {
+        // Both clients may send a finish before the first one arrives; only the first one counts.
+        if (GameController.gameIsFinished) return;
         GameController.gameIsFinished = true;
         // The pending video flag is cleared after showing so it plays only once per finish.
         if (GameController.isSavemeNetworkVideo)

@@ -87,6 +87,7 @@ public class NetworkManager : Photon.PunBehaviour
         {
             onFailur.Invoke();
         }
+        testRequest.Dispose();
         // Stops every coroutine on this object, not just this one.
         StopAllCoroutines();
     }
@@ -190,8 +191,8 @@ public class NetworkManager : Photon.PunBehaviour
         }
         else if( PhotonNetwork.playerName == "Player")
         {
-            // Only the joining client is renamed, so two default players end up as "Player" and
-            // "P2".
+            // A client that is not the master hears of a later player only; the joining client
+            // itself is renamed in OnJoinedRoom.
             PhotonNetwork.playerName = "P2";
         }
     }
@@ -229,6 +230,11 @@ public class NetworkManager : Photon.PunBehaviour
     public override void OnJoinedRoom()
     {
         Debug.Log("OnJoinedRoom");
+        // The joining client is renamed, so two default players end up as "Player" and "P2".
+        if (!PhotonNetwork.isMasterClient && PhotonNetwork.playerName == "Player")
+        {
+            PhotonNetwork.playerName = "P2";
+        }
         GameController.instance.gameType = DefendersOfShrine.GameType.Network;
         StartSceneUIManager.instance.ConnectionIsReady();
 

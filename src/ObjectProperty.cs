@@ -100,8 +100,8 @@ public class ObjectProperty : MonoBehaviour
             {
                 MissionEnd.instance.Finish(false);
             }
-            PhotonNetwork.Destroy(photonView);
             photonView.RPC("PlayParticle", PhotonTargets.All);
+            PhotonNetwork.Destroy(photonView);
         }
         DecreaseEffect();
         health.localScale = new Vector3((float)healthBar / (float)(fullHealth), 1, 1);
@@ -146,7 +146,7 @@ public class ObjectProperty : MonoBehaviour
                 if (item.transform.GetComponent<EnemyHealth>() != null)
                 {
                     // Distance is truncated to an int. Damage is 2*(80-range): 3 units gives 154,
-                    // 1 unit gives 158, and exactly 0 gives 80.
+                    // 1 unit gives 158, and under 1 unit gives 160.
                     int range = (int)Vector3.Magnitude(transform.position - item.transform.position);
                     // Knocks the enemy one unit away from the lair over 0.5 s.
                     item.transform.DOPunchPosition(-(transform.position - item.transform.position).normalized, 0.5f, 0, 0);
@@ -156,7 +156,7 @@ public class ObjectProperty : MonoBehaviour
                     }
                     else
                     {
-                        item.transform.GetComponent<EnemyHealth>().DecreaseHealth(80);
+                        item.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * 80);
                     }
 
                 }
@@ -205,11 +205,14 @@ public class ObjectProperty : MonoBehaviour
 
     /// <summary>
     /// Same table, but coins start at 0.2, so 20% of rolls drop nothing. Pickups are spawned by
-    /// prefab name at the origin, so each prefab must be loadable by that name.
+    /// prefab name at the origin, so each prefab must be loadable by that name. A pickup is a
+    /// network object that reaches every client, so only the master makes it; coins are local, so
+    /// every client drops its own.
     /// </summary>
     [PunRPC]
     public void SapwnItemNetwork(float percent)
     {
+        if (percent >= 0.75f && !PhotonNetwork.isMasterClient) return;
         if (percent >= 0.95f)
         {
             PhotonNetwork.Instantiate(SceneItemManager.instance.armor.name, Vector3.zero, Quaternion.identity, 0);

@@ -93,6 +93,7 @@ public class SaveAndLoad : MonoBehaviour
             tutorialData.tutorial.Add("GameDescription", false);
             tutorialData.tutorial.Add("GunPurchased", false);
             string jsonData = JsonConvert.SerializeObject(tutorialData);
+            ObscuredPrefs.SetString("tutorial", jsonData);
             ObscuredPrefs.Save();
         }
     }
@@ -330,6 +331,7 @@ public class SaveAndLoad : MonoBehaviour
             availableInventory.myItem.Add(3, 1);
             availableInventory.myItem.Add(4, 1);
             string jsonData = JsonConvert.SerializeObject(availableInventory);
+            ObscuredPrefs.SetString("inven", jsonData);
             ObscuredPrefs.Save();
         }
 

@@ -29,6 +29,7 @@ public class Share : MonoBehaviour
         screenShotTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenShotTexture.Apply();
         byte[] dataToSave = screenShotTexture.EncodeToPNG();
+        Destroy(screenShotTexture);
         // The file name carries the time to the second. Two shares within the same second write to
         // the same file.
         string destination = Path.Combine(Application.persistentDataPath, System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
@@ -45,7 +46,7 @@ public class Share : MonoBehaviour
             AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
             intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
             AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
-            AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", destination);
+            AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + destination);
 
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
             string customTxt = string.Empty;

@@ -147,12 +147,15 @@ public class StartSceneUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets text, position, alpha and active state before each message, so a new message replaces
-    /// any fade still running. The fade lasts one second longer than the upward move, and both use
-    /// SetUpdate(true), so they also run while timeScale is 0.
+    /// Kills the earlier message's tweens and resets text, position, alpha and active state before
+    /// each message, so a new message replaces any fade still running. The fade lasts one second
+    /// longer than the upward move, and both use SetUpdate(true), so they also run while timeScale
+    /// is 0.
     /// </summary>
     public void TextCome(string info, Color textColor, int time = 3)
     {
+        displayText.DOKill();
+        displayText.transform.DOKill();
         displayText.text = string.Empty;
         displayText.transform.localPosition = new Vector2(0, 0);
         displayText.gameObject.SetActive(false);
@@ -398,10 +401,10 @@ public class StartSceneUIManager : MonoBehaviour
     public void DisplayMovafaghiat()
     {
         InfoPanelDisplay("یاری پیدا نشد" + "\n" + " میتونی دوستت رو دعوت کنی " + "\n" + " و باهم بازی کنید");
-        characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color(255, 227, 0, 255);
+        characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color32(255, 227, 0, 255);
         isNetworkReqursted = false;
         connectionBtn.transform.GetChild(0).GetComponent<Text>().text = Fa.faConvert("درخواست یارکمکی");
-        connectionBtn.GetComponent<Image>().color = new Color(174, 255, 128, 255);
+        connectionBtn.GetComponent<Image>().color = new Color32(174, 255, 128, 255);
         connectionBtn.onClick.RemoveAllListeners();
         connectionBtn.onClick.AddListener(ConnectToPhoton);
         ScrChargeManager.Instance.ReturnCharge();
@@ -437,7 +440,7 @@ public class StartSceneUIManager : MonoBehaviour
                     connectionBtn.onClick.RemoveAllListeners();
                     connectionBtn.onClick.AddListener(RemoveConnection);
                     connectionBtn.transform.GetChild(0).GetComponent<Text>().text = Fa.faConvert("حذف درخواست");
-                    connectionBtn.GetComponent<Image>().color = new Color(255, 157, 128, 255);
+                    connectionBtn.GetComponent<Image>().color = new Color32(255, 157, 128, 255);
                     NetworkManager.instance.Connect();
                 }
                 else
@@ -462,16 +465,16 @@ public class StartSceneUIManager : MonoBehaviour
         if (isNetworkReqursted)
         {
             isNetworkReqursted = false;
-            characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color(255, 227, 0, 255);
+            characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color32(255, 227, 0, 255);
             NetworkManager.instance.DisConnect();
             connectionBtn.onClick.RemoveAllListeners();
             connectionBtn.onClick.AddListener(ConnectToPhoton);
             connectionBtn.transform.GetChild(0).GetComponent<Text>().text = Fa.faConvert("درخواست یارکمکی");
-            connectionBtn.GetComponent<Image>().color = new Color(174, 255, 128, 255);
+            connectionBtn.GetComponent<Image>().color = new Color32(174, 255, 128, 255);
             ScrChargeManager.Instance.ReturnCharge();
-            // This stops every coroutine started on this component, including LockMapWait, the
-            // warning timers, the offer countdown and the ad prompt, not just the network ones.
-            StopAllCoroutines();
+            // Stops the request's pending connection check, which runs on NetworkManager; the
+            // coroutines of this component (warnings, the offer countdown) go on.
+            NetworkManager.instance.StopAllCoroutines();
         }
     }
 
@@ -494,7 +497,7 @@ public class StartSceneUIManager : MonoBehaviour
         connectionBtn.onClick.RemoveAllListeners();
         connectionBtn.onClick.AddListener(RemoveConnection);
         connectionBtn.transform.GetChild(0).GetComponent<Text>().text = Fa.faConvert("حذف درخواست");
-        connectionBtn.GetComponent<Image>().color = new Color(255, 157, 128, 255);
+        connectionBtn.GetComponent<Image>().color = new Color32(255, 157, 128, 255);
     }
 
     /// <summary>
@@ -558,6 +561,8 @@ public class StartSceneUIManager : MonoBehaviour
         SetReadyPanelItemNumber();
         SoundManager.instance.ButtonClick();
         CharacterManager.instance.SetCharacterFace(faceImage);
+        // The loop of an earlier visit is killed, so one loop moves the button.
+        goToPlayButton.DOKill();
         goToPlayButton.DOLocalMoveX(800, 0.6f).SetLoops(-1, LoopType.Yoyo);
         statePanel = StatePanel.readypanel;
     }
@@ -959,9 +964,8 @@ public class StartSceneUIManager : MonoBehaviour
         ActiveAllGunPanels();
         SetReadyPanelItemNumber();
         SoundManager.instance.ButtonClick();
-        // Returning from inventory sets the map state, not readypanel, so the next Escape from the
-        // ready panel goes to the start panel instead of the map.
-        statePanel = StatePanel.missionmappanel;
+        // Back on the ready panel, so the next Escape goes to the map, as from ReadyPanel.
+        statePanel = StatePanel.readypanel;
         ShowCongradulation();
     }
 
@@ -1153,13 +1157,15 @@ public class StartSceneUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Slides the info panel off screen without deactivating it, and fades the exit panel's
-    /// backdrop, not the info panel's.
+    /// Fades the info panel's backdrop and slides the panel off screen, then deactivates it.
     /// </summary>
     public void InfoPanelNotDisplay()
     {
-        exitePanel.GetChild(0).GetComponent<Image>().DOFade(0, 0);
-        infoPanel.DOLocalMoveX(-15000, 0.4f);
+        infoPanel.GetChild(0).GetComponent<Image>().DOFade(0, 0);
+        infoPanel.DOLocalMoveX(-15000, 0.4f).OnComplete(() =>
+        {
+            infoPanel.gameObject.SetActive(false);
+        });
     }
 
 	/// <summary>
@@ -1173,11 +1179,11 @@ public class StartSceneUIManager : MonoBehaviour
             InfoPanelDisplay("لطفا به اینترنت متصل شوید ");
             characterDetails.color = Color.white;
             isNetworkReqursted = false;
-            characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color(255, 227, 0, 255);
+            characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color32(255, 227, 0, 255);
             connectionBtn.onClick.RemoveAllListeners();
             connectionBtn.onClick.AddListener(ConnectToPhoton);
             connectionBtn.transform.GetChild(0).GetComponent<Text>().text = Fa.faConvert("درخواست یارکمکی");
-            connectionBtn.GetComponent<Image>().color = new Color(174, 255, 128, 255);
+            connectionBtn.GetComponent<Image>().color = new Color32(174, 255, 128, 255);
             ScrChargeManager.Instance.ReturnCharge();
         }
     }
@@ -1265,11 +1271,13 @@ public class StartSceneUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The start panel reappears only after the slide finishes. statePanel is not changed here.
+    /// The start panel reappears only after the slide finishes; the state goes back to main
+    /// straight away.
     /// </summary>
     public void LeaderboardDisplay_Go()
     {
         leaderboardPanel.GetChild(0).GetComponent<Image>().DOFade(0, 0);
+        statePanel = StatePanel.mainpanel;
 
         leaderboardPanel.DOLocalMoveX(-1500, 0.5f).OnComplete(() =>
         {
@@ -1314,6 +1322,7 @@ public class StartSceneUIManager : MonoBehaviour
         shopPanel.SetActive(true);
         readyToGoPanel.SetActive(false);
         GoToCharacterMenu();
+        statePanel = StatePanel.shoppanel;
     }
 
     public void LoginDisplay_Come()

@@ -430,12 +430,13 @@ public class UIManager : MonoBehaviour
                 if(level == 1)
                 {
                     // The XP spent on the finished level is removed before the level is raised.
-                    // The thresholds follow FillAmount: 5 at level 1, 30 × level otherwise.
+                    // The thresholds follow FillAmount: 5 at level 1, 30 × level up to 10 and
+                    // 40 × level above.
                     exp -= 5 * level;
                 }
                 else
                 {
-                    exp -= 30 * level;
+                    exp -= (level <= 10 ? 30 : 40) * level;
                 }
                 level = SaveAndLoad.instance.IncreaseLevelXP();
 
@@ -504,7 +505,7 @@ public class UIManager : MonoBehaviour
             }
             else
             {
-                _Exp -= 30 * i;
+                _Exp -= (i <= 10 ? 30 : 40) * i;
             }
         }
 
@@ -583,7 +584,10 @@ public class UIManager : MonoBehaviour
 
     public void TextCome(string info, Color textColor, int time = 5)
     {
-        // The previous message's state is reset so a new message replaces it immediately.
+        // The previous message's tweens are killed and its state reset, so a new message replaces
+        // it immediately.
+        infoText.DOKill();
+        infoText.transform.DOKill();
         infoText.text = string.Empty;
         infoText.transform.localPosition = new Vector2(0, 0);
         infoText.gameObject.SetActive(false);
@@ -924,12 +928,11 @@ public class UIManager : MonoBehaviour
             Time.timeScale = 1;
             SavePanel_Go();
             GameController.playerClass.RequestHealthCharge();
-            StartCoroutine(GameController.instance.SetActiveTheisSaveme());
+            GameController.instance.StartCoroutine(GameController.instance.SetActiveTheisSaveme());
             GameController.gamePause = false;
 
             GameController.isSavemeNetworkVideo = true;
-            // StopAllCoroutines also stops the coroutine started just above, because it runs on
-            // this component.
+            // The coroutine above runs on GameController, so StopAllCoroutines here leaves it be.
             StopAllCoroutines();
             savemeVideoBtn.interactable = false;
         }

@@ -686,7 +686,7 @@ public class Player : MonoBehaviour
 				if (damegePower != 0)
 					enemy.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * (80 - damegePower));
 				else
-					enemy.transform.GetComponent<EnemyHealth>().DecreaseHealth(80);
+					enemy.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * 80);
 			}
 		}
 	}

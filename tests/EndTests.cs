@@ -39,6 +39,18 @@ public class EndTests
     }
 
     [Fact]
+    public void ALevelUpAboveTenKeepsWhatIsLeftOverItsThreshold()
+    {
+        Mission.Enter(1);
+        while (Game.Save.playerXPLevel < 11) Game.Save.IncreaseLevelXP();
+        KillAll(6);
+        CoinUI.instance.xpCounter = 450; // level 11 takes 40 x 11 = 440
+        Host.RunSeconds(9.5f);
+        Assert.Equal(12, (int)Game.Save.playerXPLevel);
+        Assert.Equal(10f / 480f, Game.Get<Image>("HUD/GameOverPanel/LevelBar").fillAmount, 3);
+    }
+
+    [Fact]
     public void ReplayingAnOldLevelPaysAQuarterAndRestartReloadsIt()
     {
         Mission.Enter(1);
@@ -54,8 +66,15 @@ public class EndTests
         Assert.Equal("0/6", Game.Text("HUD/Target"));
         Game.Do("click HUD/Pause");
         Game.Do("click HUD/PausePanel/Menu");
-        Host.RunSeconds(9);
+        Host.RunSeconds(3);
+        // the map is swiped away before the menu brings it back to the reached chapter
+        Game.Do("click Menu/StartPanel/Play");
+        Game.Do("click Menu/MapPanel/Dots/Dot3");
+        Host.RunSeconds(6);
         Assert.True(Game.Active("Menu/MapPanel"));
+        Assert.Equal(1952, Game.Find("Menu/MapPanel/Chapters").transform.localPosition.x, 1);
+        Assert.True(Game.Active("Menu/MapPanel/Dots/Dot0/Shine"));
+        Assert.False(Game.Active("Menu/MapPanel/Dots/Dot3/Shine"));
     }
 
     [Fact]

@@ -278,10 +278,13 @@ public class MissionTests
         Mission.Quiet();
         var near = Mission.Enemy("EnemyDagger", 3, 0);
         var far = Mission.Enemy("EnemyDagger", 9, 0);
+        var closest = Mission.Enemy("EnemyDagger", 0.5f, 0);
+        closest.GetComponent<EnemyHealth>().fullHealth = 150; // under a unit away: the full 160
         Host.RunFrames(1);
         Game.Do("click HUD/Items/Item2");
         Host.RunFrames(1);
         Assert.True(near == null);
+        Assert.True(closest == null);
         Assert.Equal(1f, Mission.Health(far));
         Assert.Equal(0, Game.Save.availableInventory.myItem[5]);
     }

@@ -75,6 +75,9 @@ public class OnlineTests
         Assert.Same(GameController.player, GameController.networkPlayer);
         Host.RunSeconds(3);
         Assert.DoesNotContain(Host.Objects, g => g.GetComponent<EnemyHealth>() != null);
+        // the master's pickup roll reaches this client: the pickup itself is the master's
+        Game.Get<PhotonView>("Crate").RPC("SapwnItemNetwork", PhotonTargets.All, 0.96f);
+        Assert.DoesNotContain(Host.Objects, g => g.GetComponent<ItemUse>() != null);
     }
 
     [Fact]
@@ -195,6 +198,18 @@ public class NetworkMissionTests
         Host.RunSeconds(0.3f);
         Assert.Equal("27", Game.Text("HUD/Magazine"));
         Assert.Equal(70f / 85f, Mission.Health(enemy), 2);
+        int xp = CoinUI.instance.xpCounter;
+        enemy.GetComponent<EnemyHealth>().DecreaseHealth(100);
+        enemy.GetComponent<EnemyHealth>().DecreaseHealth(100); // a second hit before the destroy
+        Host.RunFrames(1);
+        Assert.True(enemy == null);
+        Assert.Equal(xp + 1, (int)CoinUI.instance.xpCounter);
+
+        // an enemy near the partner, far from this player, keeps after the partner
+        GameController.networkPlayer.position = new Vector3(30, 0, 0);
+        var far = PhotonNetwork.Instantiate("EnemyDagger", new Vector3(32, 0, 0), Quaternion.identity, 0);
+        Host.RunSeconds(0.5f);
+        Assert.InRange(far.transform.position.x, 30, 32);
 
         Mission.Player.DecreaseHealthAmount(80);
         Assert.Equal("20", Game.Text("HUD/HealthText"));
@@ -211,6 +226,9 @@ public class NetworkMissionTests
         Assert.True(GameController.gameIsFinished);
         Assert.Equal(level + 1, (int)Game.Save.gameLevel);
         Assert.Contains("DisplayNetworkPlayerScore", PhotonNetwork.StandIn.SentToOthers);
+        // the partner's finish arrives too: the match ends once
+        MissionEnd.instance.GetComponent<PhotonView>().RPC("NetworkFinish", PhotonTargets.All, true);
+        Assert.Single(PhotonNetwork.StandIn.SentToOthers, "DisplayNetworkPlayerScore");
         CoinUI.instance.coinCounter = 40;
         Host.RunSeconds(3.5f);
         Assert.True(Game.Active("HUD/GameOverPanel"));

@@ -31,6 +31,7 @@ public class LeaderboardTests
         Game.Do("click Menu/StartPanel/Leaderboard");
         Assert.True(Game.Active("Menu/RegistrationPanel"));
         Game.Do("call InputFieldManager.InputUsername ali");
+        Game.Do("call InputFieldManager.InputPassword ali-secret");
         Game.Do("click Menu/RegistrationPanel/SignIn");
         Assert.True(Game.Active("Menu/LoadingSpinner"));
         Host.RunSeconds(0.5f);
@@ -54,12 +55,13 @@ public class LeaderboardTests
         Game.ToMenu();
         OtherPlayers(12, 100);
         bool registered = false;
-        PlayFabClientAPI.RegisterPlayFabUser(new RegisterPlayFabUserRequest { Username = "sara", Password = "12345678" }, r => registered = true, null);
+        PlayFabClientAPI.RegisterPlayFabUser(new RegisterPlayFabUserRequest { Username = "sara", Password = "sara-secret" }, r => registered = true, null);
         while (!registered) Host.RunFrames(1);
         Assert.Equal(41, Game.Save.IncreaseScores(40)); // stars earned after registering
         Game.Do("click Menu/StartPanel/Leaderboard");
         Game.Do("click Menu/RegistrationPanel/GotoLogin");
         Game.Do("call InputFieldManager.InputUsername sara");
+        Game.Do("call InputFieldManager.InputPassword sara-secret"); // the typed password logs in
         Game.Do("click Menu/LoginPanel/LogIn");
         Host.RunSeconds(0.5f);
         Assert.True(Game.Active("Menu/LeaderboardPanel/StarsAround"));
@@ -255,6 +257,7 @@ public class ShareTests
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, bytes.Take(4));
         Assert.Equal(1280, (bytes[16] << 24) | (bytes[17] << 16) | (bytes[18] << 8) | bytes[19]);
         Assert.True(Game.Logged("android.content.Intent.EXTRA_STREAM"));
+        Assert.True(Game.Logged("android.net.Uri.parse(file://" + png + ")"));
         var text = Host.Log.Single(l => l.Contains("EXTRA_TEXT"));
         Assert.Contains("cafebazaar.ir", text);
         Assert.Contains("\n1\n", text);

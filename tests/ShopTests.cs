@@ -94,6 +94,11 @@ public class ShopTests
         Assert.True(Game.Active("Menu/ShopPanel/Preview/Models/Model1/RiflePose"));
         Assert.Equal("gun4", Game.Get<SpriteRenderer>("Menu/ShopPanel/Preview/Models/Model1/RiflePose/Gun").sprite.name);
         Assert.Same(CharacterManager.instance.character[1].character, CharacterManager.instance.playerObject);
+        // the first character has a model of its own
+        Game.Do("click Menu/ShopPanel/CharactersTab");
+        Game.Do("click Menu/ShopPanel/Characters/Content/List/Character0/Buy");
+        Assert.Equal(0, Game.Save.availableCharacter.currentCharacter);
+        Assert.Same(Host.Prefab("Player0"), CharacterManager.instance.playerObject);
     }
 
     [Fact]
@@ -118,6 +123,8 @@ public class ShopTests
         Game.Do("click Menu/ReadyPanel/Items/Slot0");
         Game.Do("key Escape");
         Assert.True(Game.Active("Menu/ReadyPanel"));
+        Game.Do("key Escape");
+        Assert.True(Game.Active("Menu/MapPanel"));
         Game.Do("key Escape");
         Assert.True(Game.Active("Menu/StartPanel"));
         Game.Do("click Menu/StartPanel/Shop");

@@ -290,8 +290,8 @@ public class CharacterManager : GameEditor
         return false;
     }
     /// <summary>
-    /// Undoes the retry gun swap when leaving a match. It removes slot 0 only if it still holds gun
-    /// 9.
+    /// Undoes the retry gun swap when leaving a match. Only if slot 0 still holds gun 9, it removes
+    /// it and puts the first gun, moved to the end by the swap, back in front.
     /// </summary>
     public void CheckischaracterRetry()
     {
@@ -300,6 +300,8 @@ public class CharacterManager : GameEditor
             if (playerData.gun[0].indexItem == 9)
             {
                 playerData.gun.RemoveAt(0);
+                playerData.gun.Insert(0, playerData.gun[playerData.gun.Count - 1]);
+                playerData.gun.RemoveAt(playerData.gun.Count - 1);
             }
             ischaracterRetry = false;
         }
@@ -392,20 +394,20 @@ public class CharacterManager : GameEditor
         {
             SaveAndLoad.instance.availableInventory.myItem[itemofferRequest.index] += itemofferRequest.count;
         }
-        // The popup text is chosen by item type only, so it does not follow the count awarded.
+        // The popup text is chosen by item type and shows the count awarded.
         switch (itemofferRequest.item)
         {
             case ItemType.Magazine:
-                UIManager.instance.TextCome("3 بسته آیتم تیر به شما اضافه شد".faConvert(), Color.green, 10);
+                UIManager.instance.TextCome((itemofferRequest.count + " بسته آیتم تیر به شما اضافه شد").faConvert(), Color.green, 10);
                 break;
             case ItemType.Health:
-                UIManager.instance.TextCome("2 بسته جون تیر به شما اضافه شد".faConvert(), Color.green, 10);
+                UIManager.instance.TextCome((itemofferRequest.count + " بسته جون تیر به شما اضافه شد").faConvert(), Color.green, 10);
                 break;
             case ItemType.Magnet:
-                UIManager.instance.TextCome("2 بسته آهنربا تیر به شما اضافه شد".faConvert(), Color.green, 10);
+                UIManager.instance.TextCome((itemofferRequest.count + " بسته آهنربا تیر به شما اضافه شد").faConvert(), Color.green, 10);
                 break;
             case ItemType.Armor:
-                UIManager.instance.TextCome("2 بسته ضدگلوله تیر به شما اضافه شد".faConvert(), Color.green, 10);
+                UIManager.instance.TextCome((itemofferRequest.count + " بسته ضدگلوله تیر به شما اضافه شد").faConvert(), Color.green, 10);
                 break;
         }
 

@@ -113,7 +113,7 @@ namespace UnityEngine
     /// (environment variable, default 127.0.0.1), so no request leaves this machine. The request is
     /// made when the object is created, so game time (which the host may run faster than real
     /// time) never overtakes it.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
         public static string HostSetting => Environment.GetEnvironmentVariable("WWW_HOST") is string h && h.Length > 0 ? h : "127.0.0.1";
@@ -136,6 +136,8 @@ namespace UnityEngine
             }
             catch (Exception ex) { error = ex.GetBaseException().Message; }
         }
+        /// <summary>The request ends in the constructor here, so nothing is left to release.</summary>
+        public void Dispose() { }
     }
 
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
