@@ -55,8 +55,8 @@ public class ObjectProperty : MonoBehaviour
                     if (missionGoal != MISSION.PROTECTSHRINE)
                     {
                         // Random.value lies in [0,1] and picks the drop from the table in
-                        // SapwnItem.
-                        SapwnItem(Random.value);
+                        // SpawnItem.
+                        SpawnItem(Random.value);
                     }
                     else
                     {
@@ -94,7 +94,7 @@ public class ObjectProperty : MonoBehaviour
             healthBar = 0;
             if (missionGoal != MISSION.PROTECTSHRINE)
             {
-                photonView.RPC("SapwnItemNetwork", PhotonTargets.All, Random.value);
+                photonView.RPC("SpawnItemNetwork", PhotonTargets.All, Random.value);
             }
             else
             {
@@ -169,7 +169,7 @@ public class ObjectProperty : MonoBehaviour
     /// 0.85 a full magazine, 0.8 a magazine, 0.75 a magnet, 0.1 to 0.75 coins, and below 0.1
     /// nothing.
     /// </summary>
-    public void SapwnItem(float percent)
+    public void SpawnItem(float percent)
     {
         if (percent >= 0.95f)
         {
@@ -210,7 +210,7 @@ public class ObjectProperty : MonoBehaviour
     /// every client drops its own.
     /// </summary>
     [PunRPC]
-    public void SapwnItemNetwork(float percent)
+    public void SpawnItemNetwork(float percent)
     {
         if (percent >= 0.75f && !PhotonNetwork.isMasterClient) return;
         if (percent >= 0.95f)

@@ -196,11 +196,11 @@ public class MissionTests
         var player = Mission.Player;
         player.GetComponent<PlayerHealth>().DecreaseHealthAmount(60);
         player.currentCapacity = 2;
-        crate.SapwnItem(0.91f);
-        crate.SapwnItem(0.82f);
-        crate.SapwnItem(0.96f);
-        crate.SapwnItem(0.76f);
-        crate.SapwnItem(0.05f);
+        crate.SpawnItem(0.91f);
+        crate.SpawnItem(0.82f);
+        crate.SpawnItem(0.96f);
+        crate.SpawnItem(0.76f);
+        crate.SpawnItem(0.05f);
         Assert.Equal(4, Host.Objects.Count(g => g.GetComponent<ItemUse>() != null));
         GameController.player.position = crate.transform.position;
         Host.RunSeconds(0.2f);

@@ -76,7 +76,7 @@ public class OnlineTests
         Host.RunSeconds(3);
         Assert.DoesNotContain(Host.Objects, g => g.GetComponent<EnemyHealth>() != null);
         // the master's pickup roll reaches this client: the pickup itself is the master's
-        Game.Get<PhotonView>("Crate").RPC("SapwnItemNetwork", PhotonTargets.All, 0.96f);
+        Game.Get<PhotonView>("Crate").RPC("SpawnItemNetwork", PhotonTargets.All, 0.96f);
         Assert.DoesNotContain(Host.Objects, g => g.GetComponent<ItemUse>() != null);
     }
 
