@@ -72,7 +72,7 @@ public class EnemyHealth : MonoBehaviour
 
     [PunRPC]
     public void PlayParticles(){
-        ParticleManager.instance.PlayParticle_1(transform.position);
+        ParticleManager.instance.PlayHitParticle(transform.position);
     }
     [PunRPC]
     public void DecreaseNetworkHealth(int count)
@@ -129,7 +129,7 @@ public class EnemyHealth : MonoBehaviour
                 photonView.RPC("PlayParticles",PhotonTargets.All);
             }
             else{
-                ParticleManager.instance.PlayParticle_1(GameController.playerClass.shootHit.point);
+                ParticleManager.instance.PlayHitParticle(GameController.playerClass.shootHit.point);
             }
             // Throttles hit particles to at most one burst per half second.
             timer=Time.time+.5f;

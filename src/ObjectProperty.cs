@@ -114,7 +114,7 @@ public class ObjectProperty : MonoBehaviour
     [PunRPC]
     private void PlayParticle()
     {
-        ParticleManager.instance.PlayParticle_2(transform.position);
+        ParticleManager.instance.PlayExplosionParticle(transform.position);
         if (GameController.instance.gameType == GameType.General)
         {
             if (objectType == ObjectType.BOSSLAIR)

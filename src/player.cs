@@ -673,7 +673,7 @@ public class Player : MonoBehaviour
 	[PunRPC]
 	public void ImplementGrenadeItemFeature()
 	{
-		ParticleManager.instance.PlayParticle_2(transform.position);
+		ParticleManager.instance.PlayExplosionParticle(transform.position);
 		Camera.main.transform.DOShakePosition(0.8f, 1, 10);
 		RaycastHit2D[] enemyies = Physics2D.CircleCastAll(transform.position, 7f, Vector2.zero);
 		SoundManager.instance.Exclusion();

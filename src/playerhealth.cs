@@ -121,6 +121,6 @@ public class PlayerHealth : MonoBehaviour
 	public void DecreaseFeature()
 	{
 		UIManager.instance.healthSlider.transform.parent.DOShakePosition(0.3f,1,10);
-		ParticleManager.instance.PlayParticle_1(transform.position);
+		ParticleManager.instance.PlayHitParticle(transform.position);
 	}
 }

@@ -39,8 +39,8 @@ public class MenuTests
         Assert.False(Game.Active("Menu/ChildModePanel"));
         Assert.True(Game.Save.isChildMode);
         Game.ToMission();
-        ParticleManager.instance.PlayParticle_1(Vector3.zero);
-        ParticleManager.instance.PlayParticle_2(Vector3.zero);
+        ParticleManager.instance.PlayHitParticle(Vector3.zero);
+        ParticleManager.instance.PlayExplosionParticle(Vector3.zero);
         Assert.DoesNotContain(Host.Objects.Select(g => g.GetComponent<ParticleSystem>()), p => p != null && p.transform.parent.parent == ParticleManager.instance.transform && p.isPlaying);
     }
 
