@@ -29,11 +29,11 @@ public class EditorTestGame : MonoBehaviour
         // The inspector sprite is cleared, so the health item is always created with a null
         // sprite.
         healthSprite = null;
-        IniTializeGuns();
+        InitializeGuns();
         InitializeItems();
     }
     
-    void IniTializeGuns()
+    void InitializeGuns()
     {
         CharacterManager.instance.playerData.gun.Add(new Gun("Rifle",GunType.Rifle,cSprite,new int[4] { 50, 55, 60, 68 },
             new int[4] { 11, 12, 13, 14 },new int[4] { 40, 70, 120, 70 },1,0.1f));

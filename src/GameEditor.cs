@@ -18,13 +18,13 @@ public class GameEditor : MonoBehaviour {
 
 	public GameObject[] characterObject;
 
-	#region IntializeGun
+	#region InitializeGuns
 	/// <summary>
 	/// Every array is ordered by upgrade level and holds 4 entries. Each index in gun must match
 	/// the index passed as the next-to-last argument, and gunShape needs at least 13 sprites or
 	/// this throws.
 	/// </summary>
-	protected void IniTializeGuns (){
+	protected void InitializeGuns (){
 
 		gun = new Gun[gunShape.Length];
 	

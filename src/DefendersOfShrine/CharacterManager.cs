@@ -39,7 +39,7 @@ public class CharacterManager : GameEditor
         {
             Destroy(gameObject);
         }
-        IniTializeGuns();
+        InitializeGuns();
         InitializeItems();
         InitializeCharacters();
         playerData = new GameData();
@@ -454,7 +454,7 @@ namespace DefendersOfShrine
         public GunType gunType;
         public int indexItem;
         public float shootingDelay;
-        public Gun(string _name, GunType _gunType, Sprite _sprite, int[] _clip, int[] _power, int[] _price, int indx, float _fireRate)
+        public Gun(string _name, GunType _gunType, Sprite _sprite, int[] _clip, int[] _power, int[] _price, int indx, float _shootingDelay)
         {
             name = _name;
             shape = _sprite;
@@ -463,7 +463,7 @@ namespace DefendersOfShrine
             gunType = _gunType;
             price = _price;
             indexItem = indx;
-            shootingDelay = _fireRate;
+            shootingDelay = _shootingDelay;
         }
 
         public void SetUpgrade(int count)
