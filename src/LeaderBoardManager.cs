@@ -6,8 +6,9 @@ using PlayFab.ClientModels;
 using System;
 
 /// <summary>
-/// Fills the stars and badges leaderboards for the signed-in player. The lastIndex fields remember
-/// the highlighted row so the next refresh resets it to white; -1 means no row is highlighted.
+/// Fills the stars and badges leaderboards for the signed-in player. The last...Index fields
+/// remember the highlighted row so the next refresh resets it to white; -1 means no row is
+/// highlighted.
 /// </summary>
 public class LeaderBoardManager : MonoBehaviour
 {
@@ -20,11 +21,11 @@ public class LeaderBoardManager : MonoBehaviour
         }
     }
     //این دو مقدار ایندکس قبلی هستند
-    private int lastIndex1 = -1;
-    private int lastIndex2 = -1;
+    private int lastTopIndex_Stars = -1;
+    private int lastAroundIndex_Stars = -1;
     // برای جدول نشان 
-    private int lastIndex11 = -1;
-    private int lastIndex22 = -1;
+    private int lastTopIndex_Neshan = -1;
+    private int lastAroundIndex_Neshan = -1;
     [Space, Header("**************** LiderBord ******************")]
     public Transform[] recordsOfLeaderboard_Stars;
     public GameObject secondParent_Stars;
@@ -75,18 +76,18 @@ public class LeaderBoardManager : MonoBehaviour
     {
         SaveAndLoad.instance.SaveTheRegistrationData(nickname, email, password);
        
-        List<StatisticUpdate> stas = new List<StatisticUpdate>();
-        stas.Add(new StatisticUpdate()
+        List<StatisticUpdate> statistics = new List<StatisticUpdate>();
+        statistics.Add(new StatisticUpdate()
         {
-            StatisticName = "FreedomFighters-Manually",
+            StatisticName = PlayFabManager.StarsStatistic,
             Value = (int)SaveAndLoad.instance.scoreCount
         });
-        stas.Add(new StatisticUpdate()
+        statistics.Add(new StatisticUpdate()
         {
-            StatisticName = "DS-score",
+            StatisticName = PlayFabManager.NeshanStatistic,
             Value = (int)SaveAndLoad.instance.coinsCount
         });
-        PlayFabManager.instance.UpdateUserStatistics(stas);
+        PlayFabManager.instance.UpdateUserStatistics(statistics);
     }
     /// <summary>
     /// waitingLeaderboard counts finished data requests. The stars board proceeds at 2 and the
@@ -102,7 +103,6 @@ public class LeaderBoardManager : MonoBehaviour
                 waiting = false;
             }
         }
-        List<PlayerLeaderboardEntry> temp = aroundLeaderboardEntry_Stars;
         //اول به همه رکوردها رنگ سفید را می دهیم
         secondParent_Stars.SetActive(false);
         starButton.SetActive(false);
@@ -110,48 +110,48 @@ public class LeaderBoardManager : MonoBehaviour
         starRecords.SetActive(true);
         neshanRecords.SetActive(false);
         titleText.text = "ﺕﺍﺯﺎﯿﺘﻣﺍ ﻝﻭﺪﺟ";
-        if (lastIndex1 != -1)
+        if (lastTopIndex_Stars != -1)
         {
-            recordsOfLeaderboard_Stars[lastIndex1].GetComponent<Image>().color = Color.white;
+            recordsOfLeaderboard_Stars[lastTopIndex_Stars].GetComponent<Image>().color = Color.white;
         }
-        if (lastIndex2 != -1)
+        if (lastAroundIndex_Stars != -1)
         {
-            secondParent_Stars.transform.GetChild(lastIndex2).GetComponent<Image>().color = Color.white;
+            secondParent_Stars.transform.GetChild(lastAroundIndex_Stars).GetComponent<Image>().color = Color.white;
         }
         // The player is matched by display name, ignoring case. positionOfYourRanck is the index
         // in the around-player list, while Position is the zero-based global rank.
-        int positionOfYourRanck = temp.FindIndex(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower()));
-        int finalPosition = temp.Find(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower())).Position;
+        int positionOfYourRanck = aroundLeaderboardEntry_Stars.FindIndex(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower()));
+        int finalPosition = aroundLeaderboardEntry_Stars.Find(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower())).Position;
         // Ranks 0-9 are in the top ten, so the player's own row is highlighted there. Otherwise
         // the top ten is shown along with the five-row around-player panel.
         if (finalPosition < 10)
         {
-            for (int ggg = 0; ggg < recordsOfLeaderboard_Stars.Length; ggg++)
+            for (int i = 0; i < recordsOfLeaderboard_Stars.Length; i++)
             {
-                if (finalPosition == ggg)
+                if (finalPosition == i)
                 {
-                    lastIndex1 = ggg;
-                    recordsOfLeaderboard_Stars[ggg].GetComponent<Image>().color = selectedColorTile;
-                    recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].DisplayName;
-                    recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].StatValue.ToString();
+                    lastTopIndex_Stars = i;
+                    recordsOfLeaderboard_Stars[i].GetComponent<Image>().color = selectedColorTile;
+                    recordsOfLeaderboard_Stars[i].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[i].DisplayName;
+                    recordsOfLeaderboard_Stars[i].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[i].StatValue.ToString();
                     // Position is zero-based, so 1 is added for display. Example: Position 3 is
                     // shown as rank 4.
-                    recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[ggg].Position + 1).ToString();
+                    recordsOfLeaderboard_Stars[i].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[i].Position + 1).ToString();
                     continue;
                 }
                 else
                 {
-                    if (leaderboardEntry_Stars.Count > ggg)
+                    if (leaderboardEntry_Stars.Count > i)
                     {
-                        recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].DisplayName;
-                        recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].StatValue.ToString();
-                        recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[ggg].Position + 1).ToString();
+                        recordsOfLeaderboard_Stars[i].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[i].DisplayName;
+                        recordsOfLeaderboard_Stars[i].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[i].StatValue.ToString();
+                        recordsOfLeaderboard_Stars[i].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[i].Position + 1).ToString();
                     }
                     else
                     {
-                        recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = "***";
-                        recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = "****";
-                        recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = "**";
+                        recordsOfLeaderboard_Stars[i].GetChild(1).GetComponent<Text>().text = "***";
+                        recordsOfLeaderboard_Stars[i].GetChild(2).GetChild(1).GetComponent<Text>().text = "****";
+                        recordsOfLeaderboard_Stars[i].GetChild(3).GetComponent<Text>().text = "**";
                     }
                 }
             }
@@ -161,24 +161,24 @@ public class LeaderBoardManager : MonoBehaviour
             secondParent_Stars.SetActive(true);
             // This branch expects at least 10 top entries and 10 record rows, and at least 5
             // around-player entries.
-            for (int ggg = 0; ggg < 10; ggg++)
+            for (int i = 0; i < 10; i++)
             {
-                recordsOfLeaderboard_Stars[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].DisplayName;
-                recordsOfLeaderboard_Stars[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[ggg].StatValue.ToString();
-                recordsOfLeaderboard_Stars[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[ggg].Position + 1).ToString();
+                recordsOfLeaderboard_Stars[i].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[i].DisplayName;
+                recordsOfLeaderboard_Stars[i].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Stars[i].StatValue.ToString();
+                recordsOfLeaderboard_Stars[i].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Stars[i].Position + 1).ToString();
             }
-            for (int www = 0; www < 5; www++)
+            for (int i = 0; i < 5; i++)
             {
-                Transform trt = secondParent_Stars.transform.GetChild(www);
-                trt.GetChild(1).GetComponent<Text>().text = temp[www].DisplayName;
-                trt.GetChild(2).GetChild(1).GetComponent<Text>().text = temp[www].StatValue.ToString();
-                trt.GetChild(3).GetComponent<Text>().text = (temp[www].Position + 1).ToString();
+                Transform row = secondParent_Stars.transform.GetChild(i);
+                row.GetChild(1).GetComponent<Text>().text = aroundLeaderboardEntry_Stars[i].DisplayName;
+                row.GetChild(2).GetChild(1).GetComponent<Text>().text = aroundLeaderboardEntry_Stars[i].StatValue.ToString();
+                row.GetChild(3).GetComponent<Text>().text = (aroundLeaderboardEntry_Stars[i].Position + 1).ToString();
                 // Highlights the panel row holding the player and remembers it so it can be
                 // cleared later.
-                if (www == positionOfYourRanck)
+                if (i == positionOfYourRanck)
                 {
-                    lastIndex2 = www;
-                    trt.GetComponent<Image>().color = selectedColorTile;
+                    lastAroundIndex_Stars = i;
+                    row.GetComponent<Image>().color = selectedColorTile;
                 }
             }
         }
@@ -198,7 +198,6 @@ public class LeaderBoardManager : MonoBehaviour
                 waiting = false;
             }
         }
-        List<PlayerLeaderboardEntry> temp = aroundLeaderboardEntry_Neshan;
         //اول به همه رکوردها رنگ سفید را می دهیم
         secondParent_Neshan.SetActive(false);
         starButton.SetActive(true);
@@ -206,42 +205,42 @@ public class LeaderBoardManager : MonoBehaviour
         starRecords.SetActive(false);
         neshanRecords.SetActive(true);
         titleText.text = "ﺎﻫ ﻥﺎﺸﻧ ﻝﻭﺪﺟ";
-        if (lastIndex11 != -1)
+        if (lastTopIndex_Neshan != -1)
         {
-            recordsOfLeaderboard_Neshan[lastIndex11].GetComponent<Image>().color = Color.white;
+            recordsOfLeaderboard_Neshan[lastTopIndex_Neshan].GetComponent<Image>().color = Color.white;
         }
-        if (lastIndex22 != -1)
+        if (lastAroundIndex_Neshan != -1)
         {
-            secondParent_Neshan.transform.GetChild(lastIndex22).GetComponent<Image>().color = Color.white;
+            secondParent_Neshan.transform.GetChild(lastAroundIndex_Neshan).GetComponent<Image>().color = Color.white;
         }
-        int positionOfYourRanck = temp.FindIndex(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower()));
-        int finalPosition = temp.Find(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower())).Position;
+        int positionOfYourRanck = aroundLeaderboardEntry_Neshan.FindIndex(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower()));
+        int finalPosition = aroundLeaderboardEntry_Neshan.Find(s => s.DisplayName.ToLower().Equals(SaveAndLoad.instance.registrationData.username.ToLower())).Position;
         if (finalPosition < 10)
         {
-            for (int ggg = 0; ggg < recordsOfLeaderboard_Neshan.Length; ggg++)
+            for (int i = 0; i < recordsOfLeaderboard_Neshan.Length; i++)
             {
-                if (finalPosition == ggg)
+                if (finalPosition == i)
                 {
-                    lastIndex11 = ggg;
-                    recordsOfLeaderboard_Neshan[ggg].GetComponent<Image>().color = selectedColorTile;
-                    recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].DisplayName;
-                    recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].StatValue.ToString();
-                    recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[ggg].Position + 1).ToString();
+                    lastTopIndex_Neshan = i;
+                    recordsOfLeaderboard_Neshan[i].GetComponent<Image>().color = selectedColorTile;
+                    recordsOfLeaderboard_Neshan[i].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[i].DisplayName;
+                    recordsOfLeaderboard_Neshan[i].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[i].StatValue.ToString();
+                    recordsOfLeaderboard_Neshan[i].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[i].Position + 1).ToString();
                     continue;
                 }
                 else
                 {
-                    if (leaderboardEntry_Neshan.Count > ggg)
+                    if (leaderboardEntry_Neshan.Count > i)
                     {
-                        recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].DisplayName;
-                        recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].StatValue.ToString();
-                        recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[ggg].Position + 1).ToString();
+                        recordsOfLeaderboard_Neshan[i].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[i].DisplayName;
+                        recordsOfLeaderboard_Neshan[i].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[i].StatValue.ToString();
+                        recordsOfLeaderboard_Neshan[i].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[i].Position + 1).ToString();
                     }
                     else
                     {
-                        recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = "***";
-                        recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = "****";
-                        recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = "**";
+                        recordsOfLeaderboard_Neshan[i].GetChild(1).GetComponent<Text>().text = "***";
+                        recordsOfLeaderboard_Neshan[i].GetChild(2).GetChild(1).GetComponent<Text>().text = "****";
+                        recordsOfLeaderboard_Neshan[i].GetChild(3).GetComponent<Text>().text = "**";
                     }
                 }
             }
@@ -249,22 +248,22 @@ public class LeaderBoardManager : MonoBehaviour
         else
         {
             secondParent_Neshan.SetActive(true);
-            for (int ggg = 0; ggg < 10; ggg++)
+            for (int i = 0; i < 10; i++)
             {
-                recordsOfLeaderboard_Neshan[ggg].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].DisplayName;
-                recordsOfLeaderboard_Neshan[ggg].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[ggg].StatValue.ToString();
-                recordsOfLeaderboard_Neshan[ggg].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[ggg].Position + 1).ToString();
+                recordsOfLeaderboard_Neshan[i].GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[i].DisplayName;
+                recordsOfLeaderboard_Neshan[i].GetChild(2).GetChild(1).GetComponent<Text>().text = leaderboardEntry_Neshan[i].StatValue.ToString();
+                recordsOfLeaderboard_Neshan[i].GetChild(3).GetComponent<Text>().text = (leaderboardEntry_Neshan[i].Position + 1).ToString();
             }
-            for (int www = 0; www < 5; www++)
+            for (int i = 0; i < 5; i++)
             {
-                Transform trt = secondParent_Neshan.transform.GetChild(www);
-                trt.GetChild(1).GetComponent<Text>().text = temp[www].DisplayName;
-                trt.GetChild(2).GetChild(1).GetComponent<Text>().text = temp[www].StatValue.ToString();
-                trt.GetChild(3).GetComponent<Text>().text = (temp[www].Position + 1).ToString();
-                if (www == positionOfYourRanck)
+                Transform row = secondParent_Neshan.transform.GetChild(i);
+                row.GetChild(1).GetComponent<Text>().text = aroundLeaderboardEntry_Neshan[i].DisplayName;
+                row.GetChild(2).GetChild(1).GetComponent<Text>().text = aroundLeaderboardEntry_Neshan[i].StatValue.ToString();
+                row.GetChild(3).GetComponent<Text>().text = (aroundLeaderboardEntry_Neshan[i].Position + 1).ToString();
+                if (i == positionOfYourRanck)
                 {
-                    lastIndex22 = www;
-                    trt.GetComponent<Image>().color = selectedColorTile;
+                    lastAroundIndex_Neshan = i;
+                    row.GetComponent<Image>().color = selectedColorTile;
                 }
             }
         }
