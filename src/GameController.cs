@@ -178,7 +178,7 @@ public class GameController : MonoBehaviour
                 AdvertisementVideo.instance.CallAdvertisementDoubleCoinCheking();
             }
         }
-        StartCoroutine(SetActiveTheisSaveme());
+        StartCoroutine(ResetIsSaveme());
         if (MissionEnd.instance.missionGoal == MISSION.PROTECTCIVILIAN)
         {
             civilianClass.IncreaseHealth(85);
@@ -188,7 +188,7 @@ public class GameController : MonoBehaviour
   /// <summary>
   /// Keeps isSaveme set for 3 seconds after a revive.
   /// </summary>
-  public  IEnumerator SetActiveTheisSaveme()
+  public  IEnumerator ResetIsSaveme()
     {
         yield return new WaitForSeconds(3f);
         isSaveme = false;
@@ -222,7 +222,7 @@ public class GameController : MonoBehaviour
     /// caught by earlier branches. Boss scenes 21 and 31 get the boss track because that check
     /// comes first. Anything not listed gets backgroundSound1.
     /// </summary>
-    public AudioClip SetAuidio()
+    public AudioClip SetAudio()
     {
         if (sceneNumber == 2 || sceneNumber == 3 || sceneNumber == 4)
         {

@@ -97,7 +97,7 @@ public class UIManager : MonoBehaviour
         GameController.instance.OnCompletedLoading();
         if (!EditorTestGame.disableInit)
         {
-            SoundManager.instance.PlayBack(GameController.instance.SetAuidio());
+            SoundManager.instance.PlayBack(GameController.instance.SetAudio());
         }
         else
         {
@@ -928,7 +928,7 @@ public class UIManager : MonoBehaviour
             Time.timeScale = 1;
             SavePanel_Go();
             GameController.playerClass.RequestHealthCharge();
-            GameController.instance.StartCoroutine(GameController.instance.SetActiveTheisSaveme());
+            GameController.instance.StartCoroutine(GameController.instance.ResetIsSaveme());
             GameController.gamePause = false;
 
             GameController.isSavemeNetworkVideo = true;
