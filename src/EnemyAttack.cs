@@ -39,7 +39,7 @@ public class EnemyAttack : MonoBehaviour
     private int bulletCount;
     private ObjectProperty objectProperty;
 
-    private Transform hollowTrans;
+    private Transform bulletPool;
 
     private bool isAttacking;
     private float timeAttacking;
@@ -68,7 +68,7 @@ public class EnemyAttack : MonoBehaviour
         if(enemyType==EnemyType.Gunner){
             // Gunners expect child index 1 to hold the bullet pool; GetBullets below depends on
             // it.
-            hollowTrans=transform.GetChild(1);
+            bulletPool=transform.GetChild(1);
         }
         SceneTypeManager();
         AttackTypeManager();
@@ -282,10 +282,10 @@ public class EnemyAttack : MonoBehaviour
     }
 
     public void GetBullets(){
-        bullets=new GameObject[hollowTrans.childCount];
+        bullets=new GameObject[bulletPool.childCount];
         for (int i = 0; i < bullets.Length; i++)
         {
-            bullets[i]=hollowTrans.GetChild(i).gameObject;
+            bullets[i]=bulletPool.GetChild(i).gameObject;
         }
     }
 

@@ -176,18 +176,18 @@ public class EnemySpawn : MonoBehaviour
             if (PhotonNetwork.isMasterClient)
             {
                 
-                GameObject normalEnemy = PhotonNetwork.Instantiate(boss[Random.Range(0,boss.Length)].name,
+                GameObject bossEnemy = PhotonNetwork.Instantiate(boss[Random.Range(0,boss.Length)].name,
                 spawnPlace[spawnPlaceIndex].transform.position,Quaternion.identity,0);
-                normalEnemy.GetComponent<EnemyHealth>().factorCoin = coinBossFactor;
+                bossEnemy.GetComponent<EnemyHealth>().factorCoin = coinBossFactor;
 
             }
 
         }
         else
         { 
-            GameObject normalEnemy = Instantiate(boss[Random.Range(0,boss.Length)],
+            GameObject bossEnemy = Instantiate(boss[Random.Range(0,boss.Length)],
             spawnPlace[spawnPlaceIndex].transform.position,Quaternion.identity);
-            normalEnemy.GetComponent<EnemyHealth>().factorCoin = coinBossFactor;
+            bossEnemy.GetComponent<EnemyHealth>().factorCoin = coinBossFactor;
 
         }
     }
@@ -204,9 +204,9 @@ public class EnemySpawn : MonoBehaviour
             if (PhotonNetwork.isMasterClient)
             {
                 
-                GameObject normalEnemy = PhotonNetwork.Instantiate(boss.name,
+                GameObject bossEnemy = PhotonNetwork.Instantiate(boss.name,
                 spawnPlace[spawnPlaceIndex].transform.position,Quaternion.identity,0);
-                EnemyHealth enemyHealth = normalEnemy.GetComponent<EnemyHealth>();
+                EnemyHealth enemyHealth = bossEnemy.GetComponent<EnemyHealth>();
                 enemyHealth.factorCoin = coinBossFactor;
                 enemyHealth.isBossMission =true;
 
@@ -215,9 +215,9 @@ public class EnemySpawn : MonoBehaviour
         }
         else
         { 
-            GameObject normalEnemy = Instantiate(boss,
+            GameObject bossEnemy = Instantiate(boss,
             spawnPlace[spawnPlaceIndex].transform.position,Quaternion.identity);
-            EnemyHealth enemyHealth = normalEnemy.GetComponent<EnemyHealth>();
+            EnemyHealth enemyHealth = bossEnemy.GetComponent<EnemyHealth>();
             enemyHealth.factorCoin = coinBossFactor;
             enemyHealth.isBossMission =true;
 

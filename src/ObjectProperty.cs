@@ -137,26 +137,26 @@ public class ObjectProperty : MonoBehaviour
         Camera.main.transform.DOShakePosition(0.8f, 1, 10, 90);
         // A cast with a zero direction works as an overlap test: it returns every collider within
         // 7 units.
-        RaycastHit2D[] enemys = Physics2D.CircleCastAll(transform.position, 7, Vector2.zero);
+        RaycastHit2D[] hits = Physics2D.CircleCastAll(transform.position, 7, Vector2.zero);
         SoundManager.instance.PlaySingle(explosionSound);
-        foreach (var item in enemys)
+        foreach (var hit in hits)
         {
-            if (item.transform.CompareTag("Enemy"))
+            if (hit.transform.CompareTag("Enemy"))
             {
-                if (item.transform.GetComponent<EnemyHealth>() != null)
+                if (hit.transform.GetComponent<EnemyHealth>() != null)
                 {
                     // Distance is truncated to an int. Damage is 2*(80-range): 3 units gives 154,
                     // 1 unit gives 158, and under 1 unit gives 160.
-                    int range = (int)Vector3.Magnitude(transform.position - item.transform.position);
+                    int range = (int)Vector3.Magnitude(transform.position - hit.transform.position);
                     // Knocks the enemy one unit away from the lair over 0.5 s.
-                    item.transform.DOPunchPosition(-(transform.position - item.transform.position).normalized, 0.5f, 0, 0);
+                    hit.transform.DOPunchPosition(-(transform.position - hit.transform.position).normalized, 0.5f, 0, 0);
                     if (range != 0)
                     {
-                        item.transform.GetComponent<EnemyHealth>().DecreaseHealth((2 * (80 - range)));
+                        hit.transform.GetComponent<EnemyHealth>().DecreaseHealth((2 * (80 - range)));
                     }
                     else
                     {
-                        item.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * 80);
+                        hit.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * 80);
                     }
 
                 }

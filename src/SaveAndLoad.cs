@@ -161,16 +161,16 @@ public class SaveAndLoad : MonoBehaviour
             if (!ObscuredPrefs.HasKey("avainan"))
             {
                 string data = ObscuredPrefs.GetString("avai");
-                var y = JsonConvert.DeserializeObject<AvailableCharacterData>(data);
+                var oldData = JsonConvert.DeserializeObject<AvailableCharacterData>(data);
                 availableCharacter = new AvailableCharacter();
 
                 availableCharacter.buyedCharacter = new Dictionary<int, int>();
-                availableCharacter.currentCharacter = y.currentCharacter;
-                foreach (var item in y.buyedCharacter)
+                availableCharacter.currentCharacter = oldData.currentCharacter;
+                foreach (var characterIndex in oldData.buyedCharacter)
                 {
                     // Add throws on a duplicate id, so an old list that repeats an id would stop
                     // the conversion here.
-                    availableCharacter.buyedCharacter.Add(item, 0);
+                    availableCharacter.buyedCharacter.Add(characterIndex, 0);
 
                 }
                 string jsonData = JsonConvert.SerializeObject(availableCharacter);
@@ -372,8 +372,8 @@ public class SaveAndLoad : MonoBehaviour
             // removing the last 35 characters leaves only the digits. For example, a stored level
             // 7 decrypts to "7" plus the suffix, and this leaves "7". int.Parse throws if the
             // stored text was altered and the digits are no longer clean.
-            string zz = decrypted.Substring(0, decrypted.Length - 35);
-            playerXPLevel = int.Parse(zz);
+            string digits = decrypted.Substring(0, decrypted.Length - 35);
+            playerXPLevel = int.Parse(digits);
         }
         else
         {
@@ -406,8 +406,8 @@ public class SaveAndLoad : MonoBehaviour
             string key = Application.companyName;
             string encrypted = ObscuredPrefs.GetString("leveGame");
             string decrypted = MivoTo.SSTCryptographer.Decrypt(encrypted, key);
-            string zz = decrypted.Substring(0, decrypted.Length - 35);
-            gameLevel = int.Parse(zz);
+            string digits = decrypted.Substring(0, decrypted.Length - 35);
+            gameLevel = int.Parse(digits);
             // Loaded game levels are capped at 42, so a stored value above that never gets past
             // this point.
             if (gameLevel > 42)
@@ -462,8 +462,8 @@ public class SaveAndLoad : MonoBehaviour
             string key = Application.companyName;
             string encrypted = ObscuredPrefs.GetString("soc");
             string decrypted = MivoTo.SSTCryptographer.Decrypt(encrypted, key);
-            string zz = decrypted.Substring(0, decrypted.Length - 35);
-            scoreCount = int.Parse(zz);
+            string digits = decrypted.Substring(0, decrypted.Length - 35);
+            scoreCount = int.Parse(digits);
         }
         else
         {
@@ -522,8 +522,8 @@ public class SaveAndLoad : MonoBehaviour
             string key = Application.companyName;
             string encrypted = ObscuredPrefs.GetString("coc");
             string decrypted = MivoTo.SSTCryptographer.Decrypt(encrypted, key);
-            string zz = decrypted.Substring(0, decrypted.Length - 35);
-            coinsCount = int.Parse(zz);
+            string digits = decrypted.Substring(0, decrypted.Length - 35);
+            coinsCount = int.Parse(digits);
             // Edit mode overrides only the in-memory value, so the stored coin count stays
             // unchanged.
             if (GameController.isEditMode)

@@ -337,10 +337,10 @@ public class UIManager : MonoBehaviour
         {
             itemMenu.GetChild(i).GetComponent<Image>().sprite = CharacterManager.instance.playerData.item[i].shape;
 
-            ItemFeatures _temp = itemMenu.GetChild(i).GetComponent<ItemFeatures>();
-            _temp.itemNumber = CharacterManager.instance.playerData.item[i].itemNumber;
-            _temp.itemType = CharacterManager.instance.playerData.item[i].itemType;
-            itemFeatures.Add(_temp);
+            ItemFeatures itemFeature = itemMenu.GetChild(i).GetComponent<ItemFeatures>();
+            itemFeature.itemNumber = CharacterManager.instance.playerData.item[i].itemNumber;
+            itemFeature.itemType = CharacterManager.instance.playerData.item[i].itemType;
+            itemFeatures.Add(itemFeature);
             // For an item count of 0, the slot shows price + 5 and activates its second child
             // instead of a count.
             if (CharacterManager.instance.playerData.item[i].itemNumber == 0)
@@ -639,9 +639,9 @@ public class UIManager : MonoBehaviour
     {
         Debug.Log("^&&&&&&&&^ DisplayXPNetworkPlayer : " + count);
         // This depends on the exact child layout of gameOverPanel.
-        GameObject _network = gameOverPanel.GetChild(4).GetChild(1).GetChild(2).gameObject;
-        _network.gameObject.SetActive(true);
-        _network.transform.GetChild(0).GetComponent<Text>().text = count.ToString();
+        GameObject networkScore = gameOverPanel.GetChild(4).GetChild(1).GetChild(2).gameObject;
+        networkScore.gameObject.SetActive(true);
+        networkScore.transform.GetChild(0).GetComponent<Text>().text = count.ToString();
     }
 
     public IEnumerator DisplayNetworkDestroy()

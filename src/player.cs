@@ -551,14 +551,14 @@ public class Player : MonoBehaviour
 		photonView.RPC("MagazineCharge", PhotonTargets.All, number);
 	}
 	[PunRPC]
-	public void MagazineCharge(int dividation)
+	public void MagazineCharge(int divisor)
 	{
 		List<Gun> guns = CharacterManager.instance.playerData.gun;
 		for (int i = 0; i < guns.Count; i++)
 		{
 			int holder = currentCapacity;
 
-			holder += guns[i].GetCurrentClip() / dividation;
+			holder += guns[i].GetCurrentClip() / divisor;
 			if (holder > guns[i].GetCurrentClip())
 				holder = guns[i].GetCurrentClip();
 			if (i == characterManagerGunIndex)
@@ -675,16 +675,16 @@ public class Player : MonoBehaviour
 	{
 		ParticleManager.instance.PlayExplosionParticle(transform.position);
 		Camera.main.transform.DOShakePosition(0.8f, 1, 10);
-		RaycastHit2D[] enemyies = Physics2D.CircleCastAll(transform.position, 7f, Vector2.zero);
+		RaycastHit2D[] hits = Physics2D.CircleCastAll(transform.position, 7f, Vector2.zero);
 		SoundManager.instance.Exclusion();
-		foreach (RaycastHit2D enemy in enemyies)
+		foreach (RaycastHit2D enemy in hits)
 		{
 			if (enemy.transform.CompareTag("Enemy") && enemy.transform.GetComponent<EnemyHealth>() != null)
 			{
-				int damegePower = (int)Vector3.Magnitude(transform.position - enemy.transform.position);
+				int range = (int)Vector3.Magnitude(transform.position - enemy.transform.position);
 				enemy.transform.DOPunchPosition(-(transform.position - enemy.transform.position).normalized, 0.5f, 0, 0f);
-				if (damegePower != 0)
-					enemy.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * (80 - damegePower));
+				if (range != 0)
+					enemy.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * (80 - range));
 				else
 					enemy.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * 80);
 			}

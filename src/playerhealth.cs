@@ -105,9 +105,9 @@ public class PlayerHealth : MonoBehaviour
 	{
 		if (CharacterManager.instance.ischaracterRetry&&CharacterManager.instance.characterIndexretry!=-1)
 		{
-			int CurrentcharacterIndex_assemble=(int)CharacterManager.instance.characterIndexretry;
-			healthAmount=CharacterManager.instance.character[CurrentcharacterIndex_assemble].GetHealth();
-			PlayerInput.speed=CharacterManager.instance.character[CurrentcharacterIndex_assemble].GetSpeed();
+			int characterIndex=(int)CharacterManager.instance.characterIndexretry;
+			healthAmount=CharacterManager.instance.character[characterIndex].GetHealth();
+			PlayerInput.speed=CharacterManager.instance.character[characterIndex].GetSpeed();
 			maxHealth=healthAmount;
 		}
 		else

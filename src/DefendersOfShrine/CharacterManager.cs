@@ -70,15 +70,13 @@ public class CharacterManager : GameEditor
                 return obj;
             }
         }
-        GameObject p = Instantiate(playerObject, transform.position, transform.rotation);
-        return p;
+        return Instantiate(playerObject, transform.position, transform.rotation);
     }
     public GameObject InstantiateNetworkPlayer()
     {
         // Photon spawns by prefab name, so playerObject must be set (via GetCharacterObject) to a
         // prefab Photon can find by that name.
-        GameObject p = PhotonNetwork.Instantiate(playerObject.name, Vector3.zero, Quaternion.identity, 0);
-        return p;
+        return PhotonNetwork.Instantiate(playerObject.name, Vector3.zero, Quaternion.identity, 0);
     }
     /// <summary>
     /// An owned hero is priced at its next upgrade tier; an unowned one is priced at its purchase
@@ -117,8 +115,7 @@ public class CharacterManager : GameEditor
     {
         for (int i = 0; i < playerData.gun.Count; i++)
         {
-            int temp = playerData.gun[i].GetCurrentClip();
-            playerData.gun[i].currentCapicity = temp;
+            playerData.gun[i].currentCapicity = playerData.gun[i].GetCurrentClip();
         }
     }
     /// <summary>
@@ -132,9 +129,9 @@ public class CharacterManager : GameEditor
         {
             gun[gunIndex].SetUpgrade(SaveAndLoad.instance.availableInventory.myGun[gunIndex]);
         }
-        foreach (int gunIndex in SaveAndLoad.instance.availableInventory.myItem.Keys)
+        foreach (int itemIndex in SaveAndLoad.instance.availableInventory.myItem.Keys)
         {
-            item[gunIndex].itemNumber = SaveAndLoad.instance.availableInventory.myItem[gunIndex];
+            item[itemIndex].itemNumber = SaveAndLoad.instance.availableInventory.myItem[itemIndex];
         }
        
         foreach (int characterIndex in SaveAndLoad.instance.availableCharacter.buyedCharacter.Keys)
@@ -223,8 +220,7 @@ public class CharacterManager : GameEditor
     /// </summary>
     public void SetCharacterRetry(Image faceImage)
     {
-        int CharacterRetry = UnityEngine.Random.Range(2, charactersFaces.Length - 1);
-        characterIndexretry = CharacterRetry;
+        characterIndexretry = UnityEngine.Random.Range(2, charactersFaces.Length - 1);
         faceImage.sprite = charactersFaces[characterIndexretry];
     }
     /// <summary>
@@ -245,10 +241,10 @@ public class CharacterManager : GameEditor
                 }
                 else
                 {
-                    int GetRandom = UnityEngine.Random.Range(0, 100);
+                    int random = UnityEngine.Random.Range(0, 100);
                     if (currentLevel > 3 && currentLevel < 10)
                     {
-                        if (GetRandom < 80)
+                        if (random < 80)
                         {
                             return true;
                         }
@@ -260,7 +256,7 @@ public class CharacterManager : GameEditor
                     }
                     else if (currentLevel > 9 && currentLevel < 15)
                     {
-                        if (GetRandom < 40)
+                        if (random < 40)
                         {
                             return true;
                         }
@@ -272,7 +268,7 @@ public class CharacterManager : GameEditor
                     }
                     else if (currentLevel > 14 && currentLevel < 31)
                     {
-                        if (GetRandom < 10)
+                        if (random < 10)
                         {
                             return true;
                         }
