@@ -620,7 +620,7 @@ public static class Ario
     /**
      * IAB helper functions
      */
-    [DllImport("ArioSdk", CharSet = CharSet.Ansi)]
+    [DllImport(modulName, CharSet = CharSet.Ansi)]
     static extern int ArioIabHelper_StartSetup(string base64PublicKey);
 
     [DllImport(modulName, CharSet = CharSet.Ansi)]
@@ -635,45 +635,45 @@ public static class Ario
     #endregion  // IAB
 
     #region Leaderboard
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern int ArioLeaderboard_StartSetup(string base64Key);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioLeaderboard_GetLeaderboards(int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioLeaderboard_SubmitScore(Int64 value, int leaderboard_id, string metadata, int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioLeaderboard_GetScores(int leaderboard_id, int collection_type, int time_frame, int offset, int limit, int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioLeaderboard_GetMyRank(int leaderboard_id, int collection_type, int time_frame, int up_limit, int down_limit, int request_code, modulCallbackJson fp);
     #endregion  // Leaderboard
 
     #region Achievement
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern int ArioAchievement_StartSetup(string base64Key);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioAchievement_GetGameAchievements(int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioAchievement_GetStatus(int achievement_id, int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioAchievement_Increment(int achievementId, int num_steps, int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioAchievement_SetSteps(int achievementId, int num_steps, int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioAchievement_Unlock(int achievementId, int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioAchievement_ResetStatus(int achievementId, int request_code, modulCallbackJson fp);
 
-    [DllImport("ArioSdk")]
+    [DllImport(modulName)]
     static extern void ArioAchievement_ShowAchievements();
     #endregion // Achievement
 
