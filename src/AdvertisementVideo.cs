@@ -140,7 +140,7 @@ public class AdvertisementVideo : MonoBehaviour
         {
             if (type == TapsellType.Buying)
             {
-                var temp = SaveAndLoad.instance.IncreaseCoins(25);
+                SaveAndLoad.instance.IncreaseCoins(25);
                 ShopManager.instance.UpdateCoins();
                 SoundManager.instance.PurchaseDone();
                 SaveAndLoad.instance.SaveTapsellCount();
@@ -361,7 +361,7 @@ public class AdvertisementVideo : MonoBehaviour
 
                 if (type == TapsellType.Buying)
                 {
-                    var temp = SaveAndLoad.instance.IncreaseCoins(25);
+                    SaveAndLoad.instance.IncreaseCoins(25);
                     ShopManager.instance.UpdateCoins();
                     SoundManager.instance.PurchaseDone();
                     SaveAndLoad.instance.SaveTapsellCount();
@@ -490,7 +490,7 @@ public class AdvertisementVideo : MonoBehaviour
                 AddUnityAds();
                 yield break;
             }
-            count += -1;
+            count--;
             yield return new WaitForSeconds(0.1f);
         }
 

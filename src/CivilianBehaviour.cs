@@ -40,6 +40,6 @@ public class CivilianBehaviour : MonoBehaviour
 
     private void ShowHealth()
     {
-        health.localScale = new Vector3((float)healthBar / (float)fullHealth, 1, 1);
+        health.localScale = new Vector3((float)healthBar / fullHealth, 1, 1);
     }
 }

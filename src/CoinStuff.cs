@@ -52,10 +52,7 @@ public class CoinStuff : MonoBehaviour{
 		if (other.CompareTag("Player"))
 		{
 			//increase coin
-			if (other.CompareTag("Player"))
-			{
-				CoinUI.instance.IncreaseCoinCount(); //coin
-			}
+			CoinUI.instance.IncreaseCoinCount(); //coin
 
 
 		

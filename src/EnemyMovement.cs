@@ -139,7 +139,7 @@ public class EnemyMovement : MonoBehaviour
         {
             SwitchPlayer(2);
         }
-        if(minV==Vector3.Distance(MissionEnd.civilianTarget.position,transform.position) && destination!= MissionEnd.civilianTarget.transform)
+        if(minV==Vector3.Distance(MissionEnd.civilianTarget.position,transform.position) && destination!= MissionEnd.civilianTarget)
         {
             SwitchPlayer(3);
         }

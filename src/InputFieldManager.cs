@@ -15,7 +15,7 @@ public class InputFieldManager : MonoBehaviour {
 	public void InputUsername (string input)
 	{
 		username = input;
-		usernameText.text = username.faConvert().ToString ();
+		usernameText.text = username.faConvert ();
 	}
 
 	public void InputEmail(string input)

@@ -16,7 +16,7 @@ public class ItemFeatures : MonoBehaviour, IPointerClickHandler
 	// Use this for initialization
 	void Start () {
 		localScale = transform.localScale;
-		itemNumberText = (transform.GetChild(0).GetComponent<Text>());
+		itemNumberText = transform.GetChild(0).GetComponent<Text>();
 	}
 
 	public void OnPointerClick(PointerEventData eventData)
@@ -57,7 +57,7 @@ public class ItemFeatures : MonoBehaviour, IPointerClickHandler
 		int CoinWithoutSaleCoin = SaveAndLoad.instance.coinsCount;
 		if (item.price + 5 <= CoinWithoutSaleCoin)
 		{
-			SaveAndLoad.instance.CheckingTheDecreaseCoins((item.price+5 ));
+			SaveAndLoad.instance.CheckingTheDecreaseCoins(item.price + 5);
 			UseItem();
 		}
 		else if (item.price + 5 <= CoinWithSaleCoin && item.price + 5 >= CoinWithoutSaleCoin)

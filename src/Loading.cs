@@ -114,7 +114,7 @@ public class Loading : MonoBehaviour {
 			if (async.isDone) {
 				
 				startLoading = false;
-				loadingObj.gameObject.SetActive (false);
+				loadingObj.SetActive (false);
 
 			}
 
@@ -238,7 +238,7 @@ public class Loading : MonoBehaviour {
 			loadingText.text = Fa.faConvert ("کاراکتر هایی را که دوست دارید انتخاب کنید و آن هارا آپگرید کنید");
 			break;
 		case 34:
-			loadingText.text = ("ِﺀﺍَﺮﻬﱠﺰﻟﺍ َﺔَﻤِﻃﺎَﻓ ﺎَﻳ ﺎَﻳ َﻚْﻴَﻠَﻋ ﻡﻼﱠﺴﻟﺍ");
+			loadingText.text = "ِﺀﺍَﺮﻬﱠﺰﻟﺍ َﺔَﻤِﻃﺎَﻓ ﺎَﻳ ﺎَﻳ َﻚْﻴَﻠَﻋ ﻡﻼﱠﺴﻟﺍ";
 			break;
 		case 35:
 			loadingText.text = Fa.faConvert (" شهادت یک افتخار است که با تقوا نسیب هر کس میشود ");
@@ -275,7 +275,7 @@ public class Loading : MonoBehaviour {
 		
 		Debug.Log ("RESRT");
 
-		loadingObj.gameObject.SetActive (true);
+		loadingObj.SetActive (true);
 		loadingProgress.fillAmount = 0;
 		progressPercent = 0;
 		progressText.text = progressPercent + "%";

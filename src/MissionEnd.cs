@@ -105,7 +105,7 @@ public class MissionEnd : MonoBehaviour {
             {
                 civilianExists = true;
                 var gameobject = Instantiate(civilian, new Vector3(GameController.instance.startPosition.x - 5, 
-                    GameController.instance.startPosition.y - 2, GameController.instance.startPosition.z), Quaternion.identity) as GameObject;
+                    GameController.instance.startPosition.y - 2, GameController.instance.startPosition.z), Quaternion.identity);
                 civilianTarget = gameobject.transform;
             }
             
@@ -210,7 +210,7 @@ public class MissionEnd : MonoBehaviour {
                     Analytics.CustomEvent("gameOver", new Dictionary<string, object> { { "level :" + SaveAndLoad.instance.gameLevel, "coins : " + SaveAndLoad.instance.coinsCount } });
                     // The retry panel index is sceneNumber - 1, with scenes numbered one above
                     // this index.
-                    if (CharacterManager.instance.CheckCharacterRequest((System.Int32)GameController.sceneNumber - 1))
+                    if (CharacterManager.instance.CheckCharacterRequest(GameController.sceneNumber - 1))
                     {
                         CharacterManager.instance.CheckischaracterRetry();
                        UIManager.instance.RetryPanelDisplay();

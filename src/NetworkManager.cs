@@ -107,7 +107,7 @@ public class NetworkManager : Photon.PunBehaviour
     private void StartCountingTime()
     {
         Debug.Log("%%Starttting");
-        timer = Time.time + (30f);
+        timer = Time.time + 30f;
         isTimer = true;
 
     }

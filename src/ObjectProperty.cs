@@ -67,7 +67,7 @@ public class ObjectProperty : MonoBehaviour
                 }
                 DecreaseEffect();
                 // Example: 40 of 100 health gives an x scale of 0.4.
-                health.localScale = new Vector3((float)healthBar / (float)(fullHealth), 1, 1);
+                health.localScale = new Vector3((float)healthBar / fullHealth, 1, 1);
             }
             else
             {
@@ -104,7 +104,7 @@ public class ObjectProperty : MonoBehaviour
             PhotonNetwork.Destroy(photonView);
         }
         DecreaseEffect();
-        health.localScale = new Vector3((float)healthBar / (float)(fullHealth), 1, 1);
+        health.localScale = new Vector3((float)healthBar / fullHealth, 1, 1);
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ public class ObjectProperty : MonoBehaviour
                     hit.transform.DOPunchPosition(-(transform.position - hit.transform.position).normalized, 0.5f, 0, 0);
                     if (range != 0)
                     {
-                        hit.transform.GetComponent<EnemyHealth>().DecreaseHealth((2 * (80 - range)));
+                        hit.transform.GetComponent<EnemyHealth>().DecreaseHealth(2 * (80 - range));
                     }
                     else
                     {

@@ -487,7 +487,7 @@ public class SaveAndLoad : MonoBehaviour
         }
         else
         {
-            coinsCount = coinsCount + -count;
+            coinsCount = coinsCount - count;
             // Unreachable after the check above for non-negative counts. It keeps a negative count
             // from ever being stored.
             if (coinsCount < 0)

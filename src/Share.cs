@@ -56,16 +56,16 @@ public class Share : MonoBehaviour
             switch (GameController.instance.marketType)
             {
                 case DefendersOfShrine.MarketType.bazaar:
-                    customTxt = string.Format("بازی مدافعان آزادی \n  پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n"+SaveAndLoad.instance.scoreCount +"\n https://cafebazaar.ir/app/ir.Evlenor.FreedomFighters/?l=fa");
+                    customTxt = "بازی مدافعان آزادی \n  پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n"+SaveAndLoad.instance.scoreCount +"\n https://cafebazaar.ir/app/ir.Evlenor.FreedomFighters/?l=fa";
                     break;
                 case DefendersOfShrine.MarketType.myket:
-                    customTxt = string.Format("بازی مدافعان آزادی \n پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n" + SaveAndLoad.instance.scoreCount + "\nhttps://myket.ir/app/ir.Evlenor.FreedomFighters");
+                    customTxt = "بازی مدافعان آزادی \n پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n" + SaveAndLoad.instance.scoreCount + "\nhttps://myket.ir/app/ir.Evlenor.FreedomFighters";
                     break;
                 case DefendersOfShrine.MarketType.ario:
-                    customTxt = string.Format("بازی مدافعان آزادی \n پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n" + SaveAndLoad.instance.scoreCount + "\nhttps://myket.ir/app/ir.Evlenor.FreedomFighters");
+                    customTxt = "بازی مدافعان آزادی \n پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n" + SaveAndLoad.instance.scoreCount + "\nhttps://myket.ir/app/ir.Evlenor.FreedomFighters";
                     break;
                 case DefendersOfShrine.MarketType.iranapps:
-                    customTxt = string.Format("بازی مدافعان آزادی \n پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n" + SaveAndLoad.instance.scoreCount + "\nhttps://myket.ir/app/ir.Evlenor.FreedomFighters");
+                    customTxt = "بازی مدافعان آزادی \n پیشنهاد میکنم حتما دانلود کنید\n \n : شجاعت کسب شده من\n" + SaveAndLoad.instance.scoreCount + "\nhttps://myket.ir/app/ir.Evlenor.FreedomFighters";
                     break;
             }
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), customTxt);

@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.ObscuredTypes;
 using DefendersOfShrine;
 using System.Collections;
 using UnityEngine;
@@ -81,7 +80,7 @@ public class ShopManager : MonoBehaviour
         // switching characters keeps the weapon that was on screen.
         ChangeModel(currentModelGunIndex);
 
-        CharacterManager.instance.GetCharacterObject((ObscuredInt)characterIndex);
+        CharacterManager.instance.GetCharacterObject(characterIndex);
 
         // Saving only happens when the selection actually changes, which avoids a write each time
         // the current character is tapped again.

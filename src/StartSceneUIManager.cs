@@ -224,7 +224,7 @@ public class StartSceneUIManager : MonoBehaviour
         // app version.
         Analytics.CustomEvent("downloaded", new Dictionary<string, object>
         {
-          { "version", Application.version.ToString() }
+          { "version", Application.version }
         });
     }
 
@@ -590,15 +590,15 @@ public class StartSceneUIManager : MonoBehaviour
     {
         if (level == 1)
         {
-            return (float)exp / (float)(5 * level);
+            return (float)exp / (5 * level);
         }
         else if (level <= 10)
         {
-            return (float)exp / (float)(30 * level);
+            return (float)exp / (30 * level);
         }
         else
         {
-            return (float)exp / (float)(40 * level);
+            return (float)exp / (40 * level);
         }
     }
 
@@ -1064,8 +1064,8 @@ public class StartSceneUIManager : MonoBehaviour
             SetCharacterStars(characterIndex);
         }
         characterPrice[characterIndex].text = CharacterManager.instance.GetPriceOfCharacter(characterIndex) + "";
-        characterHealth[characterIndex].text = Fa.faConvert((string.Format("مقدار جون" + c.GetHealth() + " : ")));
-        shop.characterPanel.transform.GetChild(0).GetChild(0).GetChild(characterIndex).GetChild(0).GetChild(2).GetComponent<Text>().text = Fa.faConvert((string.Format("قدرت" + c.GetPower() + " : ")));
+        characterHealth[characterIndex].text = Fa.faConvert("مقدار جون" + c.GetHealth() + " : ");
+        shop.characterPanel.transform.GetChild(0).GetChild(0).GetChild(characterIndex).GetChild(0).GetChild(2).GetComponent<Text>().text = Fa.faConvert("قدرت" + c.GetPower() + " : ");
     }
 
     void SelectedCharacter()
@@ -1101,11 +1101,7 @@ public class StartSceneUIManager : MonoBehaviour
     public IEnumerator LockMapWait()
     {
         yield return new WaitForSeconds(0.5f);
-        yield return new WaitUntil(() =>
-        {
-            bool boo = true;
-            return mapPanel.activeSelf == boo;
-        });
+        yield return new WaitUntil(() => mapPanel.activeSelf);
 
         LockMap();
     }
@@ -1204,7 +1200,7 @@ public class StartSceneUIManager : MonoBehaviour
     {
         if (selectMapButton.localScale == Vector3.one)
         {
-            selectMapButton.DOPunchScale(Vector3.one / 8, 1, 5, 1).Restart(true); ;
+            selectMapButton.DOPunchScale(Vector3.one / 8, 1, 5, 1).Restart(true);
         }
     }
 

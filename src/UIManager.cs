@@ -283,7 +283,7 @@ public class UIManager : MonoBehaviour
     {
         // Example: 25 / 100 gives 0.25, which is below the 0.3 warning threshold. A maxHealth of 0
         // gives a float infinity or NaN rather than an exception.
-        healthSlider.fillAmount = (float)healthAmount / (float)maxHealth;
+        healthSlider.fillAmount = (float)healthAmount / maxHealth;
         healthAmountText.text = healthAmount.ToString();
         if (healthSlider.fillAmount < 0.3f && GameController.gameIsFinished == false)
         {
@@ -361,7 +361,6 @@ public class UIManager : MonoBehaviour
         // The level is read before this match's XP is added, so LevelFill starts from the stored
         // level.
         int _level = (int)SaveAndLoad.instance.playerXPLevel;
-        int _coins = (int)SaveAndLoad.instance.coinsCount;
         if (gameType == GameType.General)
         {
             // A full payout goes only to a General match where isLevelIncreased is set. Otherwise
@@ -377,7 +376,7 @@ public class UIManager : MonoBehaviour
             {
                 SaveAndLoad.instance.IncreaseCoins((int)CoinUI.instance.coinCounter/4);
                 totalCoinText.DOText(((int)(CoinUI.instance.coinCounter/4)).ToString(), 5, true, ScrambleMode.Numerals).ChangeStartValue(0).SetUpdate(true);
-                UIManager.instance.TextCome(Farsi.faConvert("نشان های کسب شده به خاطر برگشت به ماموریت های قبلی کمتر شد"),Color.red, 8);
+                TextCome(Farsi.faConvert("نشان های کسب شده به خاطر برگشت به ماموریت های قبلی کمتر شد"),Color.red, 8);
                 
             }
         }
@@ -478,15 +477,15 @@ public class UIManager : MonoBehaviour
     {
         if (level == 1)
         {
-            return ((float)exp / (float)((5) * level));
+            return (float)exp / (5 * level);
         }
         else if (level <= 10)
         {
-            return ((float)exp / (float)((30) * level));
+            return (float)exp / (30 * level);
         }
         else
         {
-            return ((float)exp / (float)((40) * level));
+            return (float)exp / (40 * level);
         }
     }
 
@@ -640,7 +639,7 @@ public class UIManager : MonoBehaviour
         Debug.Log("^&&&&&&&&^ DisplayXPNetworkPlayer : " + count);
         // This depends on the exact child layout of gameOverPanel.
         GameObject networkScore = gameOverPanel.GetChild(4).GetChild(1).GetChild(2).gameObject;
-        networkScore.gameObject.SetActive(true);
+        networkScore.SetActive(true);
         networkScore.transform.GetChild(0).GetComponent<Text>().text = count.ToString();
     }
 
@@ -729,8 +728,7 @@ public class UIManager : MonoBehaviour
     public void DoubleCoinRequested()
     {
         Debug.Log("DoubleCoinRequested");
-        string _strTemp = string.Format(totalCoinText.text + " X2 = " + (int)CoinUI.instance.coinCounter * 2, new object[0]);
-        totalCoinText.text = _strTemp;
+        totalCoinText.text = totalCoinText.text + " X2 = " + (int)CoinUI.instance.coinCounter * 2;
         TextCome(Farsi.faConvert(" نشان های شما در این بازی دوبرابر شد"), Color.green, 10);
         // This credits the full coin counter once more, independent of the share paid in
         // ComputeInventory.

@@ -154,7 +154,7 @@ public class Player : MonoBehaviour
 			gunParticle.enabled = true;
 			gunLine.positionCount = 2;
 			gunLine.SetPosition(0, gunParticle.transform.position);
-			shootHit = Physics2D.Raycast(((Vector2)BulletExplod.position), ((Vector2)transform.right * Mathf.Sign(transform.localScale.x)), gunRange, LayerMask.GetMask("Shootable"));
+			shootHit = Physics2D.Raycast((Vector2)BulletExplod.position, (Vector2)transform.right * Mathf.Sign(transform.localScale.x), gunRange, LayerMask.GetMask("Shootable"));
 			if (shootHit.collider != null)
 			{
 				gunLine.SetPosition(1, new Vector3(shootHit.point.x, gunParticle.transform.position.y, 0));
@@ -180,7 +180,7 @@ public class Player : MonoBehaviour
 			}
 			else
 			{
-				gunLine.SetPosition(1, gunParticle.transform.position + Mathf.Sign(transform.localScale.x) * transform.right * (gunRange));
+				gunLine.SetPosition(1, gunParticle.transform.position + Mathf.Sign(transform.localScale.x) * transform.right * gunRange);
 			}
 			if (gameType == GameType.Network)
 			{

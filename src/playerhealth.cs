@@ -83,7 +83,7 @@ public class PlayerHealth : MonoBehaviour
 	[PunRPC]
 	public void SetNetworkHealth(int count,int maxHealth)
 	{
-		networkHealtbar.GetChild(0).transform.localScale=new Vector3((float)count/(float)maxHealth,1,1);
+		networkHealtbar.GetChild(0).transform.localScale=new Vector3((float)count/maxHealth,1,1);
 	}
 	public void HealthItemCharge(int holder)
 	{

@@ -318,10 +318,9 @@ public class CharacterManager : GameEditor
         switch (GotIndex)
         {
             case 0:
-                itemofferRequest.description = " 3بسته تیر دریافت کنید"
-;
+                itemofferRequest.description = " 3بسته تیر دریافت کنید";
                 itemofferRequest.count = 3;
-                itemofferRequest.item = DefendersOfShrine.ItemType.Magazine;
+                itemofferRequest.item = ItemType.Magazine;
                 itemofferRequest.sprite = item[0].shape;
                 itemofferRequest.index = 0;
                 break;
