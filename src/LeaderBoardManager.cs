@@ -60,7 +60,7 @@ public class LeaderBoardManager : MonoBehaviour
         }
         else
         {
-            StartCoroutine(NetworkManager.instance.CheckConncetion(LoginToTheServer, NetworkManager.instance.NoConnection));
+            StartCoroutine(NetworkManager.instance.CheckConnection(LoginToTheServer, NetworkManager.instance.NoConnection));
         }
     }
     private void LoginToTheServer()

@@ -44,7 +44,7 @@ public class MissionEnd : MonoBehaviour {
     // Use this for initialization
     void Start ()
     {
-        InitilizingMission();
+        InitializingMission();
 	}
     private void OnDisable()
     {
@@ -69,7 +69,7 @@ public class MissionEnd : MonoBehaviour {
         }
              
 	}
-   public void InitilizingMission()
+   public void InitializingMission()
     {
         // Seeds the countdown so the first tick of Timer happens on the first Update.
         timer = Time.time;

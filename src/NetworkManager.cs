@@ -44,7 +44,7 @@ public class NetworkManager : Photon.PunBehaviour
     public void Connect()
     {
         Debug.Log("Connection");
-        StartCoroutine(CheckConncetion(() =>
+        StartCoroutine(CheckConnection(() =>
         {
             //success
             StartConnection();
@@ -62,7 +62,7 @@ public class NetworkManager : Photon.PunBehaviour
         StartSceneUIManager.instance.NoConnection();
     }
 
-    public IEnumerator CheckConncetion(System.Action onSuccess, System.Action onFailur)
+    public IEnumerator CheckConnection(System.Action onSuccess, System.Action onFailure)
     {
         float time = 0;
         bool success = false;
@@ -85,7 +85,7 @@ public class NetworkManager : Photon.PunBehaviour
         }
         else
         {
-            onFailur.Invoke();
+            onFailure.Invoke();
         }
         testRequest.Dispose();
         // Stops every coroutine on this object, not just this one.

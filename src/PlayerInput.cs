@@ -57,6 +57,6 @@ public class PlayerInput : MonoBehaviour
         else if (state == 2)
             GameController.playerClass.PlayerMoveUpAnim();
         else
-            GameController.playerClass.PlayerIdelAnim();
+            GameController.playerClass.PlayerIdleAnim();
     }
 }

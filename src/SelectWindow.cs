@@ -114,7 +114,7 @@ public class SelectWindow : MonoBehaviour , IPointerClickHandler{
 		case WindowType.Gun:
 			StartSceneUIManager.instance.WeaponPanelCome ();
 			StartSceneUIManager.instance.HideSelectedGuns ();
-			StartSceneUIManager.instance.RealeseGuns ();
+			StartSceneUIManager.instance.ReleaseGuns ();
 			break;
 		case WindowType.Item:
 			StartSceneUIManager.instance.ItemPanelCome ();

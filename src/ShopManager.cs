@@ -154,7 +154,7 @@ public class ShopManager : MonoBehaviour
             SaveAndLoad.instance.SaveAvailableInventoryData(SaveAndLoad.instance.availableInventory);
 
             StartSceneUIManager.instance.BuyGunInventory(index);
-            StartSceneUIManager.instance.RealeseGuns();
+            StartSceneUIManager.instance.ReleaseGuns();
             UpdateCoins();
             Analytics.CustomEvent("gun-purchase", new System.Collections.Generic.Dictionary<string, object>
             {

@@ -62,7 +62,7 @@ public class StartSceneUIManager : MonoBehaviour
     public Button muteMusic;
 
     StatePanel statePanel;
-    bool isNetworkReqursted;
+    bool isNetworkRequested;
     Text purchasedOfferTimer;
     Coroutine deadlineCoroutine;
     public Text displayText;
@@ -198,7 +198,7 @@ public class StartSceneUIManager : MonoBehaviour
     {
         if(CharacterManager.instance.playerData.gun.Count != 0)
         {
-            if (isNetworkReqursted)
+            if (isNetworkRequested)
             {
                 InfoPanelDisplay("لطفا منتظر باشید تا یارتان \n پیدا شود ");
             }
@@ -282,7 +282,7 @@ public class StartSceneUIManager : MonoBehaviour
             if (PlayFabManager.instance.isAvailableDataTime())
             {
                 purchasedOfferTimer = offerText.transform.GetChild(0).GetComponent<Text>();
-                TimmerCounter(PlayFabManager.instance.dateTime);
+                TimerCounter(PlayFabManager.instance.dateTime);
             }
             else
             {
@@ -372,7 +372,7 @@ public class StartSceneUIManager : MonoBehaviour
             else
             {
                 mapWindows[i].GetChild(1).gameObject.SetActive(false);
-                InterctableButton(i);
+                InteractableButton(i);
             }
         }
         // Chapter and stage are passed on so the map opens with the next playable stage selected.
@@ -386,7 +386,7 @@ public class StartSceneUIManager : MonoBehaviour
         SelectMapButton();
     }
 
-    public void InterctableButton(int index)
+    public void InteractableButton(int index)
     {
         for (int i = 0; i < 3; i++)
         {
@@ -402,7 +402,7 @@ public class StartSceneUIManager : MonoBehaviour
     {
         InfoPanelDisplay("یاری پیدا نشد" + "\n" + " میتونی دوستت رو دعوت کنی " + "\n" + " و باهم بازی کنید");
         characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color32(255, 227, 0, 255);
-        isNetworkReqursted = false;
+        isNetworkRequested = false;
         connectionBtn.transform.GetChild(0).GetComponent<Text>().text = Fa.faConvert("درخواست یارکمکی");
         connectionBtn.GetComponent<Image>().color = new Color32(174, 255, 128, 255);
         connectionBtn.onClick.RemoveAllListeners();
@@ -424,14 +424,14 @@ public class StartSceneUIManager : MonoBehaviour
         }
         else
         {
-            if (isNetworkReqursted == false)
+            if (isNetworkRequested == false)
             {
                 // One charge is spent before connecting. Every path that cancels the request
                 // (RemoveConnection, NoConnection, DisplayMovafaghiat) calls ReturnCharge, so a
                 // request that never reaches a match costs nothing.
                 if (ScrChargeManager.Instance.SubtractCharge())
                 {
-                    isNetworkReqursted = true;
+                    isNetworkRequested = true;
                     characterDetails.color = Color.white;
                     characterDetails.text = Fa.faConvert("در حال اتصال \n به سرور ...");
                     // The same button toggles between request and cancel by swapping its only
@@ -451,20 +451,20 @@ public class StartSceneUIManager : MonoBehaviour
             }
             else
             {
-                Debug.Log("isNetworkReqursted : " + isNetworkReqursted);
+                Debug.Log("isNetworkRequested : " + isNetworkRequested);
             }
         }
     }
 
     /// <summary>
-    /// The isNetworkReqursted guard keeps the charge from being returned twice when cancel is
+    /// The isNetworkRequested guard keeps the charge from being returned twice when cancel is
     /// pressed after a reset has already happened.
     /// </summary>
     public void RemoveConnection()
     {
-        if (isNetworkReqursted)
+        if (isNetworkRequested)
         {
-            isNetworkReqursted = false;
+            isNetworkRequested = false;
             characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color32(255, 227, 0, 255);
             NetworkManager.instance.DisConnect();
             connectionBtn.onClick.RemoveAllListeners();
@@ -728,7 +728,7 @@ public class StartSceneUIManager : MonoBehaviour
         shopPanel.SetActive(true);
         mapPanel.SetActive(false);
         startPanel.SetActive(false);
-        RealeseGuns();
+        ReleaseGuns();
         ReleaseCharacters();
 
         foreach (var item in SaveAndLoad.instance.availableInventory.myItem.Keys)
@@ -739,7 +739,7 @@ public class StartSceneUIManager : MonoBehaviour
         statePanel = StatePanel.shoppanel;
     }
 
-    public void RealeseGuns()
+    public void ReleaseGuns()
     {
         for (int i = 0; i < CharacterManager.instance.gun.Length; i++)
         {
@@ -860,7 +860,7 @@ public class StartSceneUIManager : MonoBehaviour
     /// countdown from it. Days are made non-negative with Abs. Hours, minutes and seconds keep
     /// their sign, so an offer time in the future feeds negative parts into showTimer.
     /// </summary>
-    private void TimmerCounter(System.DateTime oldTime)
+    private void TimerCounter(System.DateTime oldTime)
     {
         var newTime = System.DateTime.Now;
         System.TimeSpan elapsedSpan = new System.TimeSpan(newTime.Ticks - oldTime.Ticks);
@@ -1174,7 +1174,7 @@ public class StartSceneUIManager : MonoBehaviour
         {
             InfoPanelDisplay("لطفا به اینترنت متصل شوید ");
             characterDetails.color = Color.white;
-            isNetworkReqursted = false;
+            isNetworkRequested = false;
             characterDetails.text = Fa.faConvert(" میخوای این ماموریت رو" + "\n" + " 2 نفره انجام بدی؟"); characterDetails.color = new Color32(255, 227, 0, 255);
             connectionBtn.onClick.RemoveAllListeners();
             connectionBtn.onClick.AddListener(ConnectToPhoton);
@@ -1527,33 +1527,33 @@ public class StartSceneUIManager : MonoBehaviour
     /// Maps internal gun names to display names. An unknown name returns null, which leaves the
     /// label empty.
     /// </summary>
-    string SetWeaponName(string orginName)
+    string SetWeaponName(string originName)
     {
-        if (orginName == "NormalColt")
+        if (originName == "NormalColt")
             return Fa.faConvert("کلت معمولی");
-        if (orginName == "Rifle")
+        if (originName == "Rifle")
             return Fa.faConvert("رایفل");
-        if (orginName == "NormalM4")
+        if (originName == "NormalM4")
             return Fa.faConvert("ام4");
-        if (orginName == "UltraPistol")
+        if (originName == "UltraPistol")
             return Fa.faConvert("اولتراپیستل");
-        if (orginName == "UltraM4")
+        if (originName == "UltraM4")
             return Fa.faConvert(" AK-47 گلد");
-        if (orginName == "GoldPistol")
+        if (originName == "GoldPistol")
             return Fa.faConvert("گلد پیستل");
-        if (orginName == "GoldM4")
+        if (originName == "GoldM4")
             return Fa.faConvert("گلد گلاک");
-        if (orginName == "Uzi")
+        if (originName == "Uzi")
             return Fa.faConvert("یوزی");
-        if (orginName == "Mugnom")
+        if (originName == "Mugnom")
             return Fa.faConvert("مگنوم");
-        if (orginName == "SuperRifle")
+        if (originName == "SuperRifle")
             return Fa.faConvert("M4-1A");
-        if (orginName == "J3")
+        if (originName == "J3")
             return Fa.faConvert("ژ3");
-        if (orginName == "Ragbar")
+        if (originName == "Ragbar")
             return Fa.faConvert("رگبار");
-        if (orginName == "Troll")
+        if (originName == "Troll")
             return Fa.faConvert("ترول");
 
         return null;

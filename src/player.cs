@@ -218,13 +218,13 @@ public class Player : MonoBehaviour
 			{
 				if (photonView.isMine)
 				{
-					photonView.RPC("RifelStartShot", PhotonTargets.All);
+					photonView.RPC("RifleStartShot", PhotonTargets.All);
 				}
 
 			}
 			else
 			{
-				StartCoroutine(RifelStartShot());
+				StartCoroutine(RifleStartShot());
 			}
 
 		}
@@ -276,7 +276,7 @@ public class Player : MonoBehaviour
 		}
 	}
 	[PunRPC]
-	private IEnumerator RifelStartShot()
+	private IEnumerator RifleStartShot()
 	{
 		if (currentCapacity > 0)
 		{
@@ -637,7 +637,7 @@ public class Player : MonoBehaviour
 			playerAnimationController.Play("PlayerDaggerHit");
 		}
 	}
-	public void PlayerIdelAnim()
+	public void PlayerIdleAnim()
 	{
 		playerAnimationController.SetBool("isMoving", false);
 		playerAnimationController.SetBool("isMovingUp", false);
